@@ -1,0 +1,53 @@
+using System.Data.Common;
+using System.Text.Json;
+using DuckDB.NET.Data;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Options;
+using Neutron.Models.Observations;
+
+namespace Neutron.DataAccess.DuckDb;
+
+public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
+{
+    public async Task<Observation> GetObservation(Guid id)
+    {
+        await using var connection = await connectionPool.GetConnectionAsync();
+        await using var command = connection.CreateCommand();
+        command.CommandText = "SELECT data FROM observations WHERE id = ?";
+        command.Parameters.Add(new DuckDBParameter(id));
+        await command.PrepareAsync();
+
+        await using var reader = await command.ExecuteReaderAsync();
+        // An empty result means the id is unknown, so this throws KeyNotFoundException before any
+        // read, keeping "missing" apart from a bad stored row.
+        if (!reader.HasRows)
+        {
+            throw new KeyNotFoundException();
+        }
+
+        await reader.ReadAsync();
+        // The data column holds the observation as JSON; a stored JSON null deserializes to null
+        // and becomes an exception instead of being returned.
+        return JsonSerializer.Deserialize<Observation>(reader.GetString(0), JsonOptions) 
+            ?? throw new InvalidOperationException("Deserialization failed during observation retrievement");
+    }
+
+    public async Task<RetentionPeriod?> GetRetentionPeriod(Guid observationId)
+    {
+        await using var connection = await connectionPool.GetConnectionAsync();
+        await using var reader = await retRP(connection, observationId);
+
+        // Only the first row is used. With no rows the loop never runs and the method returns
+        // null.
+        while(await reader.ReadAsync())
+        {
+            // A JSON null here throws rather than counting as "no retention period".
+            var rp = JsonSerializer.Deserialize<RetentionPeriod>(reader.GetString(0), JsonOptions) 
+                ?? throw new InvalidOperationException("Deserialization failed during retention percentage retrievement");
+            return rp;
+        }
+
+        // return null if not given
+        return null;
+    }
+}

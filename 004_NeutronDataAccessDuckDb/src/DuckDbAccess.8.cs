@@ -1,0 +1,75 @@
+using System.Collections.Concurrent;
+using System.Data;
+using System.Runtime.ExceptionServices;
+using System.Text.Json;
+using Data.Extensions;
+using DuckDB.NET.Data;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using Neutron.Models;
+using Neutron.Models.Observations;
+using Neutron.Models.Settings;
+using Neutron.Models.Statistics;
+using Neutron.Models.TimeSeries;
+
+namespace Neutron.DataAccess.DuckDb;
+
+public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
+{
+    /// <summary>
+    /// Returns the ms and hr retention stored in neutron_global_retention, falling back to the
+    /// configured rawRetentionDays and aggregateRetentionDays when the store is unhealthy, empty or
+    /// holds NULLs. The hr value fills both aggregate slots.
+    /// </summary>
+    public async Task<RetentionPeriod> GetGlobalRetentionPeriodAsync()
+    {
+        await using var readerConnection = await connectionPool.GetConnectionAsync();
+        // An unhealthy connection yields the configured defaults rather than throwing.
+        if (!await ConnectionHealthAsync(readerConnection))
+            return new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays);
+
+        await using var command = readerConnection.CreateCommand();
+        command.CommandText = @"SELECT default_ms_retention, default_hr_retention FROM neutron_global_retention LIMIT 1";
+        var reader = await command.ExecuteReaderAsync();
+        if (!reader.HasRows)
+            return new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays);
+
+        await reader.ReadAsync();
+        // A NULL column falls back per field, so a row with only hr set still uses the configured
+        // raw default.
+        var msRetention = DataReaderExtensions.GetFieldOrDefault<double?>(reader, 0) ?? rawRetentionDays;
+        var hrRetention = DataReaderExtensions.GetFieldOrDefault<double?>(reader, 1) ?? aggregateRetentionDays;
+
+        return new RetentionPeriod(msRetention, hrRetention, hrRetention);
+    }
+
+    public async Task<IEnumerable<ITimeSeries>> UnifiedMetricRetrievalAsync(DateTime timeStart, DateTime timeEnd,
+        IEnumerable<QueryMetricOptions> queries)
+    {
+        var results = new List<ITimeSeries>();
+
+        // Local times are converted to UTC; Utc and Unspecified kinds are passed through
+        // unchanged.
+        if (timeStart.Kind == DateTimeKind.Local)
+            timeStart = timeStart.ToUniversalTime();
+
+        if (timeEnd.Kind == DateTimeKind.Local)
+            timeEnd = timeEnd.ToUniversalTime();
+
+        // Results keep the order of the queries, one series per query.
+        foreach (var qry in queries)
+        {
+            // Alarm metrics at "ms" resolution take a separate path; every other non-"ms"
+            // resolution is read from aggregated groups.
+            if (qry.MetricType == MetricType.Alarm && qry.Resolution == "ms")
+                results.Add(await QueryMetricAsync(qry, timeStart, timeEnd));
+            else if (qry.Resolution == "ms")
+                results.Add(await QueryMetricTimeSeriesAsync(qry, timeStart, timeEnd));
+            else
+                results.Add(await QueryMetricGroupsAsync(qry, timeStart, timeEnd));
+        }
+
+        return results;
+    }
+}

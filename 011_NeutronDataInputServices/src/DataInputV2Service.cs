@@ -1,0 +1,142 @@
+using Cognex.Edge.Messages;
+using Google.Protobuf;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
+using Neutron.Models.Observations;
+using Neutron.Registry;
+
+namespace Neutron.DataInput.Services;
+
+/// <summary>
+/// Provides a mechanism for registering DataInput messages to Neutron.
+/// </summary>
+public class DataInputV2Service : BackgroundService, IDataInputV2Service
+{
+    private readonly ILogger<DataInputV2Service> logger;
+    private readonly IDataInputV1Service dataInputV1Service;
+    private readonly IShadowRegistry registry;
+
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    public DataInputV2Service(
+        IDataInputV1Service v1Input,
+        IShadowRegistry registry,
+        ILogger<DataInputV2Service>? logger = null)
+    {
+        // Falls back to a no-op logger so logging calls need no null checks.
+        this.logger = logger ?? new NullLogger<DataInputV2Service>();
+        this.dataInputV1Service = v1Input;
+        this.registry = registry;
+    }
+
+    /// <summary>
+    /// Dispatches on the oneof case, so exactly one branch runs per message.
+    /// </summary>
+    public void Process(EdgeMessage message)
+    {
+        switch (message.MessageContentCase)
+        {
+            case EdgeMessage.MessageContentOneofCase.EventNotification:
+                dataInputV1Service.Process(ConversionUtils.ToEventInputValue(message.SourceId, message.EventNotification));
+                break;
+
+            case EdgeMessage.MessageContentOneofCase.Trigger:
+                var observation = message.Trigger.ToObservation(message.SourceId);
+                // Task.Run keeps the processing going even though the caller does not await it.
+                Task.Run(async () =>
+                {
+                    await dataInputV1Service.Process(new[] { observation }, isInternal: true);
+                });
+                break;
+
+            case EdgeMessage.MessageContentOneofCase.Heartbeat:
+                // The registry is updated before telemetry is derived from the same heartbeat.
+                registry.ProcessHeartbeat(message.SourceId, message.Heartbeat);
+                ProcessDeviceSystemTelemetry(message);
+                break;
+
+            case EdgeMessage.MessageContentOneofCase.Recipe:
+                registry.CreateOrUpdate(message.EdgeModel);
+                break;
+
+            case EdgeMessage.MessageContentOneofCase.SyncEvent:
+                registry.UpdateStateValue(message.SourceId, message.SyncEvent);
+                break;
+
+            // Edge Neutron does not take any of the following action.
+            // It is up to a device to make a decision.
+            case EdgeMessage.MessageContentOneofCase.State:
+            case EdgeMessage.MessageContentOneofCase.Command:
+            case EdgeMessage.MessageContentOneofCase.CommandResponse:
+            default:
+                break;
+        }
+    }
+
+    /// <summary>
+    /// No background loop runs; all work is driven by calls to Process.
+    /// </summary>
+    protected override Task ExecuteAsync(CancellationToken stoppingToken)
+    {
+        return Task.CompletedTask;
+    }
+
+    private void ProcessDeviceSystemTelemetry(EdgeMessage v)
+    {
+        // A heartbeat without resource utilization still updates the registry above but sends no
+        // telemetry observation.
+        if (v.Heartbeat.Status.ResourceUtilization is null)
+            return;
+
+        var resourceUtilization = v.Heartbeat.Status.ResourceUtilization;
+        // Only the sections present in the heartbeat add a measurement, so the observation can
+        // carry any subset of the four keys, and it is still sent if none are present.
+        var obs = new Dictionary<string, MeasurementValue>();
+
+        if (resourceUtilization.Cpu is not null)
+        {
+            obs.Add(Constants.LocalSystemKeys.CpuUsed, new MeasurementValue(resourceUtilization.Cpu.PercentUsed));
+        }
+
+        if (resourceUtilization.Memory is not null)
+        {
+            // Casting to double keeps the fraction; for example, 2048 used of 8192 total gives
+            // 25.0.
+            var memoryUsedPercent = ((double)resourceUtilization.Memory.UsedMb / (double)resourceUtilization.Memory.TotalMb) * 100;
+            obs.Add(Constants.LocalSystemKeys.MemoryUsed, new MeasurementValue(memoryUsedPercent));
+        }
+
+        if (resourceUtilization.Disks is not null && resourceUtilization.Disks.Count > 0)
+        {
+            // Add overall disk usage
+            var totalUsed = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.UsedMb : disk.UsedGb);
+            var totalCapacity = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.TotalMb : disk.TotalGb);
+            // The percentage is taken over the summed totals of all disks, not averaged per disk;
+            // for example, 30 of 100 plus 10 of 100 gives 20.0.
+            var diskUsedPercent = ((double)totalUsed / (double)totalCapacity) * 100;
+
+            obs.Add(Constants.LocalSystemKeys.DiskUsed, new MeasurementValue(diskUsedPercent));
+        }
+
+        if (resourceUtilization.Temperature is not null)
+        {
+            // The device's critical temperature travels with the reading as its high critical
+            // limit.
+            obs.Add(Constants.LocalSystemKeys.Temperature, new MeasurementValue(
+                measurement: resourceUtilization.Temperature.TemperatureC,
+                limits: new MeasurementLimits(
+                    highCriticalLimit: resourceUtilization.Temperature.TemperatureCriticalC)));
+        }
+
+        // The device's message timestamp is used rather than the receive time, and each heartbeat
+        // gets a fresh id.
+        var obj = new Observation(
+            id: Guid.NewGuid(),
+            timestamp: v.Timestamp.ToDateTime(),
+            sourceInfo: new SourceInfo(sourceId: v.SourceId),
+            measurements: obs);
+        dataInputV1Service.Process(new[] { obj }, isInternal: true);
+    }
+}

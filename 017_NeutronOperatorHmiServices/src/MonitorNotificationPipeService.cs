@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Security.Principal;
+using System.Threading;
+using Neutron.Utils;
+using PipeMethodCalls;
+using PipeMethodCalls.NetJson;
+using System.IO.Pipes;
+using Microsoft.Extensions.Logging;
+
+namespace Neutron.OperatorHmi.Services;
+
+public class MonitorNotificationPipeService : INotificationPipeService
+{
+	private PipeServerWithCallback<IMonitorNotification, IMonitorNotification> _rxMessages;
+	private readonly ILogger<MonitorNotificationPipeService> _logger;
+	public MonitorNotificationPipeService(ILogger<MonitorNotificationPipeService>? logger = null)
+	{
+		_logger = logger ?? new Microsoft.Extensions.Logging.Abstractions.NullLogger<MonitorNotificationPipeService>();
+		_rxMessages = SetupPipe();
+	}
+
+	public async void Start(CancellationToken stoppingToken)
+	{
+		WaitForConnection(stoppingToken);
+
+		try
+		{
+			while (!stoppingToken.IsCancellationRequested)
+			{
+				await _rxMessages.WaitForRemotePipeCloseAsync(stoppingToken);
+
+				_logger.LogDebug("Client has closed...disposing and recreating pipe...");
+				_rxMessages.Dispose();
+
+				_rxMessages = SetupPipe();
+
+				WaitForConnection(stoppingToken);
+			}
+		}
+		catch (OperationCanceledException ex)
+		{
+			_logger.LogWarning(ex, "Operation canceled while handling Hmi client connection.");
+		}
+		catch (Exception ex)
+		{
+			_logger.LogError(ex, "Error while handling Hmi client connection.");
+		}
+
+		if (_rxMessages.State != PipeState.Closed)
+		{
+			_rxMessages.Dispose();
+			_logger.LogDebug("Pipe Service stopping...");
+		}
+	}
+
+
+	public async void NotifyNewMonitorDeployment()
+	{
+		if (_rxMessages.State == PipeState.Connected)
+		{
+			await _rxMessages.InvokeAsync(h => h.OnNewMonitorDeploymentHandler(), CancellationToken.None);
+			_logger.LogDebug("New monitor discovery notification forwarded successfully.");
+		}
+		else
+		{
+			_logger.LogInformation("No Hmi client connected, monitor deployment notification not forwarded.");
+		}
+	}
+
+	private async void WaitForConnection(CancellationToken stoppingToken)
+	{
+		_logger.LogDebug("Waiting for Hmi client connection...");
+		try
+		{
+			await _rxMessages.WaitForConnectionAsync(stoppingToken);
+			_logger.LogDebug("Handling Hmi client connection...");
+		}
+		catch (OperationCanceledException ex)
+		{
+			_logger.LogWarning(ex, "Operation canceled while waiting for Hmi client connection.");
+		}
+		catch (Exception ex)
+		{
+			_logger.LogError(ex, "Error while waiting for Hmi client connection.");
+		}
+	}
+	
+	private PipeServerWithCallback<IMonitorNotification, IMonitorNotification> SetupPipe()
+	{
+		_logger.LogDebug("Starting pipe to rx monitor deployment notifications.");
+
+		if (OperatingSystem.IsWindows())
+		{
+			var ps = new PipeSecurity();
+
+			// Add an entry for everyone to be able to read and write
+			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+				PipeAccessRights.ReadWrite,
+				System.Security.AccessControl.AccessControlType.Allow));
+
+			// Add another entry for a specific user
+			ps.AddAccessRule(new PipeAccessRule(GlobalCons.MonitorNotification.TESTUSER,
+				PipeAccessRights.ReadWrite,
+				System.Security.AccessControl.AccessControlType.Allow));
+
+			// Create the pipe		
+			var np = NamedPipeServerStreamAcl.Create(GlobalCons.MonitorNotification.NOTIFICATIONPIPE,
+				PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous,
+				0, 0, ps, HandleInheritability.None, 0);
+
+
+			return new PipeServerWithCallback<IMonitorNotification, IMonitorNotification>(
+				new NetJsonPipeSerializer(),
+				np,
+				() => new EmptyMonitorNotification());
+		}
+
+		return new PipeServerWithCallback<IMonitorNotification, IMonitorNotification>(
+			new NetJsonPipeSerializer(),
+			GlobalCons.MonitorNotification.NOTIFICATIONPIPE,
+			() => new EmptyMonitorNotification(),
+			options: PipeOptions.Asynchronous,
+			maximumNumberOfServerInstances: 1);
+	}
+
+	private class EmptyMonitorNotification : IMonitorNotification
+	{
+		public void OnNewMonitorDeploymentHandler()
+		{
+		}
+	}
+}

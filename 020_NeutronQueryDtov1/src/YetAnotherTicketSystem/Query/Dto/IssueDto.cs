@@ -1,0 +1,9 @@
+using YetAnotherTicketSystem.Query.Dto.Common;
+
+namespace YetAnotherTicketSystem.Query.Dto;
+
+/// <summary>
+/// Description is nullable because an issue may have no description, while Title is always
+/// required.
+/// </summary>
+public sealed record IssueDto(Guid Id, string Title, string? Description) : Dto(Id);

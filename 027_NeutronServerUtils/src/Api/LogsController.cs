@@ -1,0 +1,79 @@
+using System.IO.Compression;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Options;
+using Neutron.Utils;
+
+namespace Neutron.Server.Utils.Api;
+
+/// <summary>
+/// Logs controller.
+/// </summary>
+/// <param name="options">The exporter options. <inheritdoc cref="FileExporterOptions"/></param>
+/// <param name="logger">The logger</param>
+[ApiController]
+[Route("logs")]
+public class LogsController(IOptions<FileExporterOptions> options, ILogger<LogsController> logger) : Controller
+{
+    private readonly FileExporterOptions _exporterOptions = options.Value;
+
+    /// <summary>
+    /// Downloads OpenTelemetry logs in zip form.
+    /// </summary>
+    [HttpGet]
+    public async Task DownloadLogs()
+    {
+        if (!Directory.Exists(_exporterOptions.LogsDirectory))
+        {
+            throw new BadHttpRequestException("Logs are not enabled.", 404);
+        }
+
+        // The format is day before month with an unpadded month, so a UTC time of 14:05:09 on the
+        // 3rd of July gives "otel-logs.<year>-03-7--14-05-09". Invariant culture keeps the digits
+        // independent of server locale.
+        var resultZipFileName = "otel-logs." + DateTime.UtcNow.ToString("yyyy-dd-M--HH-mm-ss",
+            System.Globalization.CultureInfo.InvariantCulture);
+
+        Response.ContentType = "application/zip";
+        Response.Headers.Append("Content-Disposition", "attachment; filename=" + resultZipFileName + ".zip");
+
+        var files = Directory.GetFiles(_exporterOptions.LogsDirectory);
+
+        // Entries are written straight to the response body, so headers must be set before this
+        // point.
+        using var archive = new ZipArchive(Response.BodyWriter.AsStream(), ZipArchiveMode.Create);
+        
+        foreach (var file in files)
+        {
+            var shortedFileName = Path.GetFileName(file);
+            var tempFilePath = Path.Combine(Path.GetTempPath(), shortedFileName);
+
+            try
+            {
+                // Files are copied aside first so a log still being written can be read; an
+                // IOException here skips only this file.
+                File.Copy(file, tempFilePath, true);
+
+                var entry = archive.CreateEntry(shortedFileName);
+                {
+                    await using var fileStreamSource = File.OpenRead(tempFilePath);
+                    await using var fileStreamTarget = entry.Open();
+                    await fileStreamSource.CopyToAsync(fileStreamTarget);
+                }
+            }
+            catch (IOException e)
+            {
+                logger.LogError(e, $"Unable to copy or zip {shortedFileName}. Log was skipped");
+            }
+            finally
+            {
+                // The temp copy shares the source file name and is overwritten per file, so it is
+                // removed even when zipping fails.
+                if (File.Exists(tempFilePath))
+                {
+                    File.Delete(tempFilePath);
+                }
+            }
+        }
+    }
+}
