@@ -23,6 +23,8 @@ namespace Cognex.Edge.Messages {
     /// The manager app is responsible to evaluate compatibility of the requested mode with current state and either raise an alert or request another state to achieve requested device mode.
     /// Only the manager app is allowed to use this feature at this time.</summary>
     [pbr::OriginalName("ModeManagement")] ModeManagement = 2,
+    [pbr::OriginalName("Vision")] Vision = 3,
+    [pbr::OriginalName("HealthStatus")] HealthStatus = 4,
     /// <summary>
     /// The gap after 2 is allowed in protobuf; new features can take any unused number, but this
     /// one must stay 40.

@@ -23,9 +23,8 @@ namespace Neutron.Utils
             fileTarget.ArchiveNumbering = ArchiveNumberingMode.Rolling;
             fileTarget.ArchiveFileName = Path.Combine(options.LogsDirectory, options.FileNamePrefix + "_archive_{#######}.txt");
 
-            // Only loggers named "DataCollector" reach the file; every other logger is left out of
-            // this configuration.
-            config.AddRule(LogLevel.Trace, LogLevel.Fatal, fileTarget, "DataCollector");
+            // Every logger of the server reaches the file.
+            config.AddRule(LogLevel.Trace, LogLevel.Fatal, fileTarget, "*");
             return config;
         }
     }

@@ -14,6 +14,8 @@ namespace Cognex.Edge.Messages.Sync {
     [pbr::OriginalName("READ_ONLY")] ReadOnly = 0,
     /// <summary>config item can be read and written remotely</summary>
     [pbr::OriginalName("READ_WRITE")] ReadWrite = 1,
+    /// <summary>config item can only be written remotely</summary>
+    [pbr::OriginalName("WRITE")] Write = 2,
   }
 
   /// <summary>

@@ -132,6 +132,9 @@ namespace Cognex.Edge.Messages.Trigger {
       SingleClass = 2,
       MultiClass = 3,
       MultiClassConfidence = 4,
+      SingleClassProbability = 5,
+      Classes = MultiClass,
+      Probabilities = MultiClassConfidence,
     }
     private MetricTypeOneofCase metricTypeCase_ = MetricTypeOneofCase.None;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

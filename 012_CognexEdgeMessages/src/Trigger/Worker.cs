@@ -19,6 +19,10 @@ namespace Cognex.Edge.Messages.Trigger {
     [pbr::OriginalName("PART")] Part = 1,
     /// <summary>Internal diagnostic result</summary>
     [pbr::OriginalName("DIAGNOSTIC")] Diagnostic = 2,
+    /// <summary>Error result</summary>
+    [pbr::OriginalName("ERROR", PreferredAlias = false)] Error = 0,
+    /// <summary>Inspection result</summary>
+    [pbr::OriginalName("INSPECTION")] Inspection = 3,
   }
 
   /// <summary>
@@ -32,6 +36,8 @@ namespace Cognex.Edge.Messages.Trigger {
     [pbr::OriginalName("NG")] Ng = 1,
     /// <summary>Error determining status</summary>
     [pbr::OriginalName("ERR")] Err = 2,
+    [pbr::OriginalName("SUCCESS", PreferredAlias = false)] Success = 0,
+    [pbr::OriginalName("FAIL", PreferredAlias = false)] Fail = 1,
   }
 
   /// <summary>
