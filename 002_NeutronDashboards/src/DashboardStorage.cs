@@ -96,7 +96,7 @@ public class DashboardStorage : BackgroundService, IDashboardStorage
 
             // check if the id already exists, is so, LiteDB will panic so we check first
             if (_dashboards.Exists((d) => d.Id == newDashboard.Id))
-                throw new Model.DuplicateDashboardIdException(newDashboard.Id.ToString());
+                throw new DuplicateDashboardIdException(newDashboard.Id.ToString());
 
             _dashboards.Insert(newDashboard);
             _logger.LogInformation("dashboard file {id} created.", newDashboard.Id.ToString());

@@ -1,3 +1,4 @@
+using System.Data;
 using Microsoft.AspNetCore.Mvc;
 using Neutron.Dashboards.Models;
 
@@ -34,7 +35,7 @@ public class DashboardStorageController : Controller
         {
             return BadRequest(ex.ToString());
         }
-        catch (InvalidOperationException ex)
+        catch (Exception ex) when (ex is InvalidOperationException or DuplicateNameException)
         {
             return Conflict(ex.ToString());
         }
