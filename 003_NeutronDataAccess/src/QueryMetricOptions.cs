@@ -1,4 +1,5 @@
 using Neutron.Models.Observations;
+using Neutron.Models.TimeSeries;
 
 namespace Neutron.DataAccess;
 
@@ -10,4 +11,19 @@ public record QueryMetricOptions(
     string MetricId,
     MetricType MetricType,
     string Resolution,
-    int FetchLimit = 0);
+    int FetchLimit = 0) : ITimeSeriesQuery
+{
+    /// <summary>
+    /// Name of the series class that holds this metric type's raw values.
+    /// </summary>
+    public string ValueType => MetricType switch
+    {
+        MetricType.Measurement => nameof(MeasurementTimeSeries),
+        MetricType.Classification => nameof(ClassificationTimeSeries),
+        MetricType.Identification => nameof(IdentificationTimeSeries),
+        MetricType.Image => nameof(ImageTimeSeries),
+        _ => nameof(EventTimeSeries),
+    };
+
+    public TimeSeriesMode Mode { get; init; } = TimeSeriesMode.Raw;
+}

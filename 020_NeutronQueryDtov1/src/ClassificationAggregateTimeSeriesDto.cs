@@ -1,5 +1,3 @@
-using Neutron.Query.Dto.v1.Timeseries;
-
 namespace Neutron.Query.Dto.v1
 {
     /// <summary>

@@ -16,10 +16,11 @@ public enum SelectedMetricType
     }
 
 /// <summary>
-/// The tag strings are written into the JSON and read back to pick the concrete type, so renaming
-/// one breaks existing payloads; aggregate series have their own tags though SelectedMetricType has
-/// no aggregate member.
+/// The tag strings are written into the JSON under "kind" (the name the OpenAPI document gives it)
+/// and read back to pick the concrete type, so renaming one breaks existing payloads; aggregate
+/// series have their own tags though SelectedMetricType has no aggregate member.
 /// </summary>
+[JsonPolymorphic(TypeDiscriminatorPropertyName = "kind")]
 [JsonDerivedType(typeof(EventTimeSeriesDto), "event")]
 [JsonDerivedType(typeof(MeasurementTimeSeriesDto), "measurement")]
 [JsonDerivedType(typeof(IdentificationTimeSeriesDto), "identification")]

@@ -3,7 +3,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Neutron.Utils;
-using Neutron.Utils.Telemetry;
+using static Neutron.Utils.Telemetry;
 using NLog;
 using NLog.Extensions.Logging;
 using OpenTelemetry;
@@ -218,4 +218,12 @@ public abstract class TelemetryUtils
                 }
             );
     }
+}
+
+/// <summary>
+/// Names the settings section of the telemetry exporters: LoggingExporters (console, file, otlp)
+/// and TracingExporters (console, otlp), both lists of names.
+/// </summary>
+public class OpenTelemetryConfigurationProperties
+{
 }

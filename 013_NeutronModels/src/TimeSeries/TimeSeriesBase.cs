@@ -5,13 +5,13 @@ namespace Neutron.Models.TimeSeries;
 
 public abstract class TimeSeriesBase<T> : ITimeSeries
 {
-    public string SourceId { get; init; } = "";
+    public string SourceId { get; set; } = "";
 
-    public string MetricId { get; init; } = "";
+    public string MetricId { get; set; } = "";
 
     public string? Description { get; init; }
 
-    public string Resolution { get; init; } = "";
+    public string Resolution { get; set; } = "";
 
     /// <summary>
     /// Excluded from JSON so points are serialized once, under Data.

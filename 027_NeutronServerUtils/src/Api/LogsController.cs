@@ -1,6 +1,7 @@
 using System.IO.Compression;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Neutron.Utils;
 
@@ -52,11 +53,11 @@ public class LogsController(IOptions<FileExporterOptions> options, ILogger<LogsC
             {
                 // Files are copied aside first so a log still being written can be read; an
                 // IOException here skips only this file.
-                File.Copy(file, tempFilePath, true);
+                System.IO.File.Copy(file, tempFilePath, true);
 
                 var entry = archive.CreateEntry(shortedFileName);
                 {
-                    await using var fileStreamSource = File.OpenRead(tempFilePath);
+                    await using var fileStreamSource = System.IO.File.OpenRead(tempFilePath);
                     await using var fileStreamTarget = entry.Open();
                     await fileStreamSource.CopyToAsync(fileStreamTarget);
                 }
@@ -69,9 +70,9 @@ public class LogsController(IOptions<FileExporterOptions> options, ILogger<LogsC
             {
                 // The temp copy shares the source file name and is overwritten per file, so it is
                 // removed even when zipping fails.
-                if (File.Exists(tempFilePath))
+                if (System.IO.File.Exists(tempFilePath))
                 {
-                    File.Delete(tempFilePath);
+                    System.IO.File.Delete(tempFilePath);
                 }
             }
         }

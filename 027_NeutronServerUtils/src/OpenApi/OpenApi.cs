@@ -52,9 +52,9 @@ public static class OpenApi
         }
 
         c.SchemaFilter<AddRequiredPropertySchemaFilter>();
-        // Adds a discriminator on ITimeSeriesDto keyed by its Type property, so clients can tell
+        // Adds a discriminator on ITimeSeriesDto keyed by its "kind" property, so clients can tell
         // the oneOf variants apart.
-        c.SchemaFilter<AddDiscriminatorSchemaFilter>(typeof(ITimeSeriesDto), nameof(ITimeSeriesDto.Type));
+        c.SchemaFilter<AddDiscriminatorSchemaFilter>(typeof(ITimeSeriesDto), nameof(ITimeSeriesDto));
 
         // JsonNode maps to an empty schema, which accepts any JSON value instead of exposing the
         // node's own members.
@@ -120,7 +120,7 @@ public static class OpenApi
         }
     }
 
-    public static void SetupSwaggerUi(this IApplicationBuilder app, SwaggerEndPoint[] swaggerEndPoints)
+    public static void SetupSwaggerUi(this IApplicationBuilder app, params SwaggerEndPoint[] swaggerEndPoints)
     {
         app.UseSwaggerUI(c =>
         {

@@ -1,6 +1,6 @@
-using YetAnotherTicketSystem.Query.Dto.Common;
-
 namespace YetAnotherTicketSystem.Query.Dto;
+
+using YetAnotherTicketSystem.Query.Dto.Common;
 
 /// <summary>
 /// Description is nullable because an issue may have no description, while Title is always

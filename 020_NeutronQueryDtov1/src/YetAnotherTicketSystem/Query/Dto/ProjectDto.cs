@@ -1,6 +1,6 @@
-using YetAnotherTicketSystem.Query.Dto.Common;
-
 namespace YetAnotherTicketSystem.Query.Dto;
+
+using YetAnotherTicketSystem.Query.Dto.Common;
 
 public sealed record ProjectDto(Guid Id, string Name) : Dto(Id);
 
