@@ -38,8 +38,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         // adding, removing or reordering a value shifts every later placeholder.
         duckDbCommand.CommandText = sql;
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.SourceId));
-        duckDbCommand.Parameters.Add(new DuckDBParameter(timeStart));
-        duckDbCommand.Parameters.Add(new DuckDBParameter(timeEnd));
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.MetricId));
         // The type is given explicitly because the value may be null, and the type cannot be
         // inferred from a null.
@@ -53,7 +51,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             SourceId = qry.SourceId,
             MetricId = qry.MetricId,
             Resolution = qry.Resolution,
-            Data = await ReadDataPoints<EventValue>(duckDbDataReader, null),
+            Data = await ReadDataPointsAsync<EventValue>(duckDbDataReader, null),
         };
 
         return timeSeries;
@@ -71,11 +69,10 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 
         await using PooledDuckDbConnection duckDbConnection = await connectionPool.GetConnectionAsync();
         await using DuckDBCommand duckDbCommand = duckDbConnection.CreateCommand();
-        // These three parameters are added before the branch, so in every query below they take
-        // the first three ? placeholders, ahead of anything the branch adds.
+        // These two parameters are added before the branch, so in the raw queries below they take
+        // the first two ? placeholders, ahead of the window and the limit.
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.SourceId));
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.MetricId));
-        duckDbCommand.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
         // ValueType is compared with the series class names, so renaming one of those classes
         // changes which branch matches.
         if (qry.ValueType == nameof(MeasurementTimeSeries))
@@ -147,13 +144,14 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                     """;
             }
 
+            duckDbCommand.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
             await duckDbCommand.PrepareAsync();
             await using var duckDbDataReader = await duckDbCommand.ExecuteReaderAsync();
 
             var timeSeries = new MeasurementTimeSeries
             {
                 Resolution = qry.Resolution,
-                Data = await ReadDataPoints<MeasurementValue>(duckDbDataReader, null),
+                Data = await ReadDataPointsAsync<MeasurementValue>(duckDbDataReader, null),
                 SourceId = qry.SourceId,
                 MetricId = qry.MetricId,
             };
@@ -226,13 +224,14 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 
             // The command is prepared only after CommandText and all parameters are set for the
             // chosen mode.
+            duckDbCommand.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
             await duckDbCommand.PrepareAsync();
             await using var duckDbDataReader = await duckDbCommand.ExecuteReaderAsync();
 
             var timeSeries = new ClassificationTimeSeries
             {
                 Resolution = qry.Resolution,
-                Data = await ReadDataPoints<ClassificationValue>(duckDbDataReader, null),
+                Data = await ReadDataPointsAsync<ClassificationValue>(duckDbDataReader, null),
                 SourceId = qry.SourceId,
                 MetricId = qry.MetricId
             };
@@ -301,13 +300,14 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                     """;
             }
 
+            duckDbCommand.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
             await duckDbCommand.PrepareAsync();
             await using var duckDbDataReader = await duckDbCommand.ExecuteReaderAsync();
 
             var timeSeries = new IdentificationTimeSeries
             {
                 Resolution = qry.Resolution,
-                Data = await ReadDataPoints<IdentificationValue>(duckDbDataReader, null),
+                Data = await ReadDataPointsAsync<IdentificationValue>(duckDbDataReader, null),
                 SourceId = qry.SourceId,
                 MetricId = qry.MetricId
             };
@@ -376,13 +376,14 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                     """;
             }
 
+            duckDbCommand.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
             await duckDbCommand.PrepareAsync();
             await using var duckDbDataReader = await duckDbCommand.ExecuteReaderAsync();
 
             var timeSeries = new ImageTimeSeries
             {
                 Resolution = qry.Resolution,
-                Data = await ReadDataPoints<ImageValue>(duckDbDataReader, null),
+                Data = await ReadDataPointsAsync<ImageValue>(duckDbDataReader, null),
                 SourceId = qry.SourceId,
                 MetricId = qry.MetricId
             };

@@ -2,6 +2,7 @@
 namespace Neutron.DataAccess.DuckDb;
 
 using DuckDB.NET.Data;
+using Microsoft.Extensions.Hosting;
 using Neutron.Models.Observations;
 using Neutron.Models.Queries;
 using System.Buffers;
@@ -55,38 +56,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 var observation = JsonSerializer.Deserialize<Observation>(reader.GetString(0), JsonOptions)
                     ?? throw new InvalidOperationException(Resources.Strings.Get(7492));
 
-                // Metric filtering applies only when ids are given; an empty MetricIds keeps every
-                // value of the observation unchanged.
-                if (options.MetricIds.Length != 0)
-                {
-                    var measurements = observation.Measurements?
-                        .Where(m => options.MetricIds.Contains(m.Key))
-                        .ToDictionary(m => m.Key, m => m.Value);
-                    var classifications = observation.Classifications?
-                        .Where(c => options.MetricIds.Contains(c.Key))
-                        .ToDictionary(c => c.Key, c => c.Value);
-                    var identifications = observation.Identifications?
-                        .Where(i => options.MetricIds.Contains(i.Key))
-                        .ToDictionary(i => i.Key, i => i.Value);
-                    var images = observation.Images?
-                        .Where(i => options.MetricIds.Contains(i.Key))
-                        .ToDictionary(i => i.Key, i => i.Value);
-
-                    // A filtered group that ends up empty, or was absent, becomes null rather than
-                    // an empty dictionary, so callers see the same shape as an observation that
-                    // never had that group.
-                    observation = new Observation(
-                        observation.Id,
-                        observation.Timestamp,
-                        observation.SourceInfo,
-                        observation.ParentId,
-                        observation.JobId,
-                        observation.Errors,
-                        measurements?.Count > 0 ? measurements : null,
-                        classifications?.Count > 0 ? classifications : null,
-                        identifications?.Count > 0 ? identifications : null,
-                        images?.Count > 0 ? images : null);
-                }
+                observation = FilterMetrics(observation, options.MetricIds);
 
                 observations.Add(observation);
             }
@@ -96,6 +66,85 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         }
 
         return results;
+    }
+
+    /// <summary>
+    /// Reads, for each query, the source's observations in its window, oldest first, limited by
+    /// FetchLimit and filtered to its metric ids as <see cref="FilterMetrics"/> does.
+    /// </summary>
+    public async Task<IEnumerable<ObservationsQueryResult>> QueryObservations(IEnumerable<ObservationsQueryOptions> queries)
+    {
+        await using var connection = await connectionPool.GetConnectionAsync();
+        var results = new List<ObservationsQueryResult>();
+
+        foreach (var options in queries)
+        {
+            int? fetchLimit = options.FetchLimit == 0 ? null : options.FetchLimit;
+
+            await using var command = connection.CreateCommand();
+            command.CommandText = """
+                                  SELECT data FROM observations
+                                  WHERE source_id = $1 AND timestamp >= $2 AND timestamp <= $3
+                                  ORDER BY timestamp
+                                  LIMIT $4
+                                  """;
+            command.Parameters.Add(new DuckDBParameter(options.SourceId));
+            command.Parameters.Add(new DuckDBParameter(
+                options.TimeStart.Kind == DateTimeKind.Local ? options.TimeStart.ToUniversalTime() : options.TimeStart));
+            command.Parameters.Add(new DuckDBParameter(
+                options.TimeEnd.Kind == DateTimeKind.Local ? options.TimeEnd.ToUniversalTime() : options.TimeEnd));
+            command.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
+
+            await using var reader = await command.ExecuteReaderAsync();
+            var observations = new List<Observation>();
+            while (await reader.ReadAsync())
+                observations.Add(FilterMetrics(JsonSerializer.Deserialize<Observation>(reader.GetString(0), JsonOptions)!, options.MetricIds));
+
+            results.Add(new ObservationsQueryResult { Options = options, Series = observations });
+        }
+
+        return results;
+    }
+
+    /// <summary>
+    /// Keeps only the values of the given metric ids.
+    /// </summary>
+    private static Observation FilterMetrics(Observation observation, string[] metricIds)
+    {
+        // Metric filtering applies only when ids are given; an empty MetricIds keeps every
+        // value of the observation unchanged.
+        if (metricIds.Length != 0)
+        {
+            var measurements = observation.Measurements?
+                .Where(m => metricIds.Contains(m.Key))
+                .ToDictionary(m => m.Key, m => m.Value);
+            var classifications = observation.Classifications?
+                .Where(c => metricIds.Contains(c.Key))
+                .ToDictionary(c => c.Key, c => c.Value);
+            var identifications = observation.Identifications?
+                .Where(i => metricIds.Contains(i.Key))
+                .ToDictionary(i => i.Key, i => i.Value);
+            var images = observation.Images?
+                .Where(i => metricIds.Contains(i.Key))
+                .ToDictionary(i => i.Key, i => i.Value);
+
+            // A filtered group that ends up empty, or was absent, becomes null rather than
+            // an empty dictionary, so callers see the same shape as an observation that
+            // never had that group.
+            observation = new Observation(
+                observation.Id,
+                observation.Timestamp,
+                observation.SourceInfo,
+                observation.ParentId,
+                observation.JobId,
+                observation.Errors,
+                measurements?.Count > 0 ? measurements : null,
+                classifications?.Count > 0 ? classifications : null,
+                identifications?.Count > 0 ? identifications : null,
+                images?.Count > 0 ? images : null);
+        }
+
+        return observation;
     }
 
     #endregion

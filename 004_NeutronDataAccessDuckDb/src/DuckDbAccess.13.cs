@@ -1,6 +1,8 @@
+using DuckDB.NET.Data;
 using Microsoft.Extensions.Hosting;
 using Neutron.Models.Events;
 using Neutron.Models.Observations;
+using System.Text.Json;
 
 namespace Neutron.DataAccess.DuckDb;
 
@@ -10,7 +12,7 @@ namespace Neutron.DataAccess.DuckDb;
 public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 {
     /// <inheritdoc/>
-    public async Task InputObservations(IEnumerable<Observation> observations)
+    public async Task Record(IEnumerable<Observation> observations, bool isHistorical = false)
     {
         foreach (var observation in observations)
         {
@@ -38,7 +40,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     }
 
     /// <inheritdoc/>
-    public async Task InputEvents(IEnumerable<EventInputValue> events)
+    public async Task Record(IEnumerable<EventInputValue> events)
     {
         foreach (var value in events)
         {
@@ -57,5 +59,49 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 writeLock.Release();
             }
         }
+    }
+
+    /// <summary>
+    /// Writes up to observationCount queued observations, whole as JSON, in one transaction, and
+    /// asks for a checkpoint.
+    /// </summary>
+    private async Task WriteObservationsAsync(int observationCount, PooledDuckDbConnection conn, CancellationToken stoppingToken)
+    {
+        await using var transaction = await conn.BeginTransactionAsync();
+        await using var command = conn.CreateCommand();
+        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ('observation', $1, $2, $3, $4);";
+        for (var index = 0; index < observationCount && observationQueue.TryDequeue(out var observation); index++)
+        {
+            command.Parameters.Clear();
+            command.Parameters.Add(new DuckDBParameter(observation.Id));
+            command.Parameters.Add(new DuckDBParameter(observation.SourceInfo.Id));
+            command.Parameters.Add(new DuckDBParameter(observation.Timestamp.ToUniversalTime()));
+            command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(observation, JsonOptions)));
+            await command.ExecuteNonQueryAsync(stoppingToken);
+        }
+        await transaction.CommitAsync(stoppingToken);
+        Interlocked.Exchange(ref pendingCount, 1);
+    }
+
+    /// <summary>
+    /// Writes up to eventCount queued events, whole as JSON, in one transaction, and asks for a
+    /// checkpoint.
+    /// </summary>
+    private async Task WriteEventsAsync(int eventCount, PooledDuckDbConnection conn, CancellationToken stoppingToken)
+    {
+        await using var transaction = await conn.BeginTransactionAsync();
+        await using var command = conn.CreateCommand();
+        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ('event', $1, $2, $3, $4);";
+        for (var index = 0; index < eventCount && eventQueue.TryDequeue(out var inputValue); index++)
+        {
+            command.Parameters.Clear();
+            command.Parameters.Add(new DuckDBParameter(inputValue.Id));
+            command.Parameters.Add(new DuckDBParameter(inputValue.SourceInfo.Id));
+            command.Parameters.Add(new DuckDBParameter(inputValue.Timestamp.ToUniversalTime()));
+            command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(inputValue, JsonOptions)));
+            await command.ExecuteNonQueryAsync(stoppingToken);
+        }
+        await transaction.CommitAsync(stoppingToken);
+        Interlocked.Exchange(ref pendingCount, 1);
     }
 }

@@ -2,7 +2,6 @@ using DuckDB.NET.Data;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Neutron.DataAccess.Extensions;
 using Neutron.Models;
 
 namespace Neutron.DataAccess.DuckDb
@@ -17,7 +16,7 @@ namespace Neutron.DataAccess.DuckDb
         /// Writes queued observations and events on every tick, checkpoints after new writes,
         /// and periodically flushes the queues.
         /// </summary>
-        protected override async Task ExecuteAsync(CancellationToken stoppingToken)
+        private async Task ProcessQueueAsync(CancellationToken stoppingToken)
         {
             PooledDuckDbConnection? conn = null;
 
@@ -84,6 +83,23 @@ namespace Neutron.DataAccess.DuckDb
                 if (conn != null)
                     await conn.DisposeAsync();
             }
+        }
+
+        private static async Task CheckpointAsync(PooledDuckDbConnection conn, CancellationToken stoppingToken)
+        {
+            await using var command = conn.CreateCommand();
+            command.CommandText = "CHECKPOINT;";
+            await command.ExecuteNonQueryAsync(stoppingToken);
+        }
+
+        /// <summary>
+        /// The maintenance pass: drops the raw records older than the retention period, then
+        /// checkpoints.
+        /// </summary>
+        private async Task FlushQueuesAsync(PooledDuckDbConnection conn, CancellationToken stoppingToken)
+        {
+            await ApplyRetentionPolicy(conn, stoppingToken);
+            await CheckpointAsync(conn, stoppingToken);
         }
     }
 }

@@ -13,7 +13,6 @@ using System.Text.Json;
 using System.Runtime.ExceptionServices;
 using Neutron.Models;
 using System.Text.Json.Serialization;
-using AlarmLine;
 
 namespace Neutron.DataAccess.DuckDb;
 
@@ -65,8 +64,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             // When no period is given, the service's configured raw retention days are used
             // instead.
             cmd.Parameters.Add(new DuckDBParameter($"{retentionPeriod?.RawDropAfterDays ?? this.rawRetentionDays}{Resources.Strings.TXlCpBW7ik(5526)}"));
-            // A null period selects the ujDccoomC field for the aggregate retention.
-            cmd.Parameters.Add(new DuckDBParameter($"{(retentionPeriod != null ? retentionPeriod.MinuteAggDropAfterDays : this.ujDccoomC)}{Resources.Strings.TXlCpBW7ik(5526)}"));
+            // A null period selects the aggregateRetentionDays field for the aggregate retention.
+            cmd.Parameters.Add(new DuckDBParameter($"{(retentionPeriod != null ? retentionPeriod.MinuteAggDropAfterDays : this.aggregateRetentionDays)}{Resources.Strings.TXlCpBW7ik(5526)}"));
             cmd.Parameters.Add(new DuckDBParameter(0));
             await cmd.ExecuteNonQueryAsync();
         }
@@ -78,4 +77,9 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 await connection.DisposeAsync();
         }
     }
+
+    /// <summary>
+    /// Hands the connection back to the pool; disposing it again later does nothing.
+    /// </summary>
+    private static ValueTask ReleaseConnectionAsync(PooledDuckDbConnection connection) => connection.DisposeAsync();
 }

@@ -47,8 +47,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         // The parameters have no names, so they bind by position and must stay in this order.
         cmd.Parameters.Add(new DuckDBParameter((object)0));
         cmd.Parameters.Add(new DuckDBParameter($"{rawRetentionDays}"));
-        cmd.Parameters.Add(new DuckDBParameter($"{aggregatedRetentionDays}"));
-        cmd.Parameters.Add(new DuckDBParameter(retentionThreshold));
+        cmd.Parameters.Add(new DuckDBParameter($"{aggregateRetentionDays}"));
+        cmd.Parameters.Add(new DuckDBParameter(_defaultDatabaseSizeLimitMiB));
         await cmd.ExecuteNonQueryAsync();
     }
 }

@@ -40,7 +40,7 @@ public partial class DuckDbAccess :
             await using var cmd = conn.CreateCommand();
             try
             {
-                cmd.Parameters.Add(new DuckDBParameter($"{retentionPeriod!.RawDropAfterDays} DAYS"));
+                cmd.Parameters.Add(new DuckDBParameter(retentionPeriod!.RawDropAfterDays));
                 cmd.CommandText = "SET VARIABLE drop_after_days = ?";
                 await cmd.ExecuteNonQueryAsync(stoppingToken);
 

@@ -31,23 +31,4 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         return JsonSerializer.Deserialize<Observation>(reader.GetString(0), JsonOptions) 
             ?? throw new InvalidOperationException("Deserialization failed during observation retrievement");
     }
-
-    public async Task<RetentionPeriod?> GetRetentionPeriod(Guid observationId)
-    {
-        await using var connection = await connectionPool.GetConnectionAsync();
-        await using var reader = await retRP(connection, observationId);
-
-        // Only the first row is used. With no rows the loop never runs and the method returns
-        // null.
-        while(await reader.ReadAsync())
-        {
-            // A JSON null here throws rather than counting as "no retention period".
-            var rp = JsonSerializer.Deserialize<RetentionPeriod>(reader.GetString(0), JsonOptions) 
-                ?? throw new InvalidOperationException("Deserialization failed during retention percentage retrievement");
-            return rp;
-        }
-
-        // return null if not given
-        return null;
-    }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Data;
 using System.Runtime.ExceptionServices;
 using System.Text.Json;
 using Data.Extensions;
@@ -9,7 +8,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Neutron.Models;
 using Neutron.Models.Observations;
-using Neutron.Models.Settings;
 using Neutron.Models.Statistics;
 using Neutron.Models.TimeSeries;
 
@@ -26,7 +24,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     {
         await using var readerConnection = await connectionPool.GetConnectionAsync();
         // An unhealthy connection yields the configured defaults rather than throwing.
-        if (!await ConnectionHealthAsync(readerConnection))
+        if (!await CheckConnection(readerConnection))
             return new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays);
 
         await using var command = readerConnection.CreateCommand();
@@ -62,12 +60,12 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         {
             // Alarm metrics at "ms" resolution take a separate path; every other non-"ms"
             // resolution is read from aggregated groups.
-            if (qry.MetricType == MetricType.Alarm && qry.Resolution == "ms")
-                results.Add(await QueryMetricAsync(qry, timeStart, timeEnd));
+            if (qry.MetricType == MetricType.Event && qry.Resolution == "ms")
+                results.Add(await QueryEventSeriesAsync(qry, timeStart, timeEnd));
             else if (qry.Resolution == "ms")
-                results.Add(await QueryMetricTimeSeriesAsync(qry, timeStart, timeEnd));
+                results.Add(await GetMetricAsync(qry, timeStart, timeEnd));
             else
-                results.Add(await QueryMetricGroupsAsync(qry, timeStart, timeEnd));
+                results.Add(await RetrieveTimeSeries(qry, timeStart, timeEnd));
         }
 
         return results;

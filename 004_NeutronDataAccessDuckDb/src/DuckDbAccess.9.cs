@@ -4,7 +4,6 @@ using Data.Extensions;
 using DuckDB.NET.Data;
 using Microsoft.Extensions.Hosting;
 using Neutron.Models.Observations;
-using Neutron.Models.Sources;
 using Neutron.Models.Statistics;
 using Neutron.Models.TimeSeries;
 
@@ -14,8 +13,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 {
     public async Task<ITimeSeries> RetrieveTimeSeries(ITimeSeriesQuery qry, DateTime timeStart, DateTime timeEnd)
     {
-        // A FetchLimit of zero means no limit and is passed on as a null Int32 parameter rather
-        // than the number 0.
+        // A FetchLimit of zero means no limit.
         var limit = qry.FetchLimit == 0 ? null : (int?)qry.FetchLimit;
         // One pooled connection serves every command below and is returned when the method exits,
         // including when it throws.
@@ -37,8 +35,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                                         AND resolution = $3 AND timestamp >= $4 AND timestamp <= $5
                                       ORDER BY timestamp
                                       """;
-                    cmd.Parameters.Add(new DuckDBParameter(qry.Resolution));
-                    cmd.Parameters.Add(new DuckDBParameter(localTimeZone));
                 }
                 else
                 {
@@ -50,14 +46,12 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 }
                 // DuckDB binds these parameters by the order they are added. Any change to the $n
                 // placeholders in either query text must keep this sequence aligned.
-                cmd.Parameters.Add(new DuckDBParameter(qry.MetricId));
                 cmd.Parameters.Add(new DuckDBParameter(qry.SourceId));
+                cmd.Parameters.Add(new DuckDBParameter(qry.MetricId));
+                if (qry.Resolution != "raw")
+                    cmd.Parameters.Add(new DuckDBParameter(qry.Resolution));
                 cmd.Parameters.Add(new DuckDBParameter(timeStart));
                 cmd.Parameters.Add(new DuckDBParameter(timeEnd));
-                // Only the aggregate path appends the limit parameter. The raw path sends exactly
-                // four parameters.
-                if (qry.Resolution != "raw")
-                    cmd.Parameters.Add(new DuckDBParameter(DbType.Int32, limit));
                 await cmd.PrepareAsync();
 
                 // ----- (2) Execute and stream --------------------------------------------
@@ -65,7 +59,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 {
                     var rows = new List<DataPoint<MeasurementAggregateValue>>();
 
-                    while (await reader.ReadAsync())
+                    // A FetchLimit caps the buckets read, oldest first.
+                    while ((limit == null || rows.Count < limit) && await reader.ReadAsync())
                     {
                         var ts      = reader.GetDateTime(0);      // UTC naive
                         // The reader returns a DateTime with Kind Unspecified. Marking it Utc
@@ -73,26 +68,27 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                         // rather than local time.
                         ts = DateTime.SpecifyKind(ts, DateTimeKind.Utc);
 
-                        var value1 = reader.GetFieldOrDefault<double?>(1);
-                        var value2 = reader.GetFieldOrDefault<double?>(2);
+                        var value1 = reader.GetFieldOrDefault<double?>(3);
+                        var value2 = reader.GetFieldOrDefault<double?>(4);
                         // GetInt64 has no null fallback, so a null in this column throws instead
                         // of yielding a default.
-                        var count  = reader.GetInt64(3);
-                        var value4 = reader.GetFieldOrDefault<double?>(4);
-                        var value5 = reader.GetFieldOrDefault<double?>(5);
+                        var count  = reader.GetInt64(1);
+                        var value4 = reader.GetFieldOrDefault<double?>(5);
+                        var value5 = reader.GetFieldOrDefault<double?>(2);
                         var value6 = reader.GetFieldOrDefault<double?>(6);
-                        var value7 = reader.GetFieldOrDefault<double?>(7);
+                        var value7 = reader.GetFieldOrDefault<DateTime?>(7);
                         var value8 = reader.GetFieldOrDefault<double?>(8);
                         var value9 = reader.GetFieldOrDefault<double?>(9);
+                        var value10 = reader.GetFieldOrDefault<double?>(10);
 
-                        // The constructor arguments are positional and deliberately not in column
-                        // order. The last five are left null because this query does not supply
-                        // them.
+                        // The constructor arguments are positional and not in column order. The
+                        // median, standard deviation and quartiles are left null because this query
+                        // does not supply them.
                         rows.Add(new DataPoint<MeasurementAggregateValue>(
                             ts,
                             new MeasurementAggregateValue(
-                                value7, value1, value2, value6, count, value5, value4, value8, value9,
-                                null, null, null, null, null)));
+                                null, value1, value2, null, count, value5, value4, null, null,
+                                value6, value7, value8, value9, value10)));
                     }
                     return new MeasurementAggregateTimeSeries
                     {
@@ -140,8 +136,9 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                                             AND resolution = $3 AND timestamp >= $4 AND timestamp <= $5
                                           ORDER BY timestamp
                                           """;
+                        cmd.Parameters.Add(new DuckDBParameter(qry.SourceId));
+                        cmd.Parameters.Add(new DuckDBParameter(qry.MetricId));
                         cmd.Parameters.Add(new DuckDBParameter(qry.Resolution));
-                        cmd.Parameters.Add(new DuckDBParameter(localTimeZone));
                     }
                     else
                     {
@@ -150,20 +147,18 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                                           WHERE metric_id = $1 AND source_id = $2 AND timestamp >= $3 AND timestamp <= $4
                                           ORDER BY timestamp
                                           """;
+                        cmd.Parameters.Add(new DuckDBParameter(qry.MetricId));
+                        cmd.Parameters.Add(new DuckDBParameter(qry.SourceId));
                     }
-                    cmd.Parameters.Add(new DuckDBParameter(qry.MetricId));
-                    cmd.Parameters.Add(new DuckDBParameter(qry.SourceId));
                     cmd.Parameters.Add(new DuckDBParameter(timeStart));
                     cmd.Parameters.Add(new DuckDBParameter(timeEnd));
-                    if (qry.Resolution != "raw")
-                        cmd.Parameters.Add(new DuckDBParameter(DbType.Int32, limit));
                     await cmd.PrepareAsync();
 
                     // ----- (2) Execute and stream --------------------------------------------
                     await using (var reader = await cmd.ExecuteReaderAsync())
                     {
                       var rows = new List<DataPoint<ClassificationAggregateValue>>();
-                      while (await reader.ReadAsync())
+                      while ((limit == null || rows.Count < limit) && await reader.ReadAsync())
                       {
                           var ts      = reader.GetDateTime(0);      // UTC naive
                           ts = DateTime.SpecifyKind(ts, DateTimeKind.Utc);

@@ -13,6 +13,7 @@ using DuckDB.NET.Data;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
+using Data.Extensions;
 using Neutron.DataAccess.Serialization;
 using Neutron.Models;
 using Neutron.Models.Events;
@@ -23,38 +24,39 @@ namespace Neutron.DataAccess.DuckDb
 {
 	public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 	{
-		private static readonly JsonSerializerOptions _jsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web)
+		private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions(JsonSerializerDefaults.Web)
 		{
 			DefaultIgnoreCondition = JsonIgnoreCondition.Never,
 			NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
-			Converters = { new DateTimeJsonConverter() }
 		};
-		private readonly DuckDbOptions _options;
-		private readonly DuckDbConnectionPool _connectionPool;
-		private readonly ConcurrentQueue<Observation> _observationQueue;
-		private readonly ConcurrentQueue<EventInputValue> _eventQueue;
-		private readonly System.Threading.SemaphoreSlim _semaphore;
-		private ILogger<DuckDbAccess> _logger;
-		private readonly string _localTimeZone;
-		private readonly bool _isInMemory;
-		private readonly double _defaultRawRetentionDays = 0.25;
-		private readonly double _defaultAggregateRetentionDays = 0.25;
+		private readonly DuckDbOptions options;
+		private readonly DuckDbConnectionPool connectionPool;
+		private readonly ConcurrentQueue<Observation> observationQueue;
+		private readonly ConcurrentQueue<EventInputValue> eventQueue;
+		private readonly System.Threading.SemaphoreSlim writeLock;
+		private ILogger<DuckDbAccess> logger;
+		private readonly string localTimeZone;
+		private readonly bool isInMemory;
+		private readonly double rawRetentionDays = 0.25;
+		private readonly double aggregateRetentionDays = 0.25;
 		private readonly long _defaultDatabaseSizeLimitMiB = 100 * 1024L;
 		private int _iterationCount;
+		private int pendingCount;
+		private long? cachedCount;
 		private bool _disposed;
 
 		public DuckDbAccess(ILogger<DuckDbAccess> logger, ILoggerFactory loggerFactory, IOptions<DuckDbOptions> options)
 		{
-			_observationQueue = new ConcurrentQueue<Observation>();
-			_eventQueue = new ConcurrentQueue<EventInputValue>();
-			_semaphore = new System.Threading.SemaphoreSlim(1, 1);
-			_logger = logger;
-			_options = options.Value;
-			_defaultRawRetentionDays = _options.DefaultRawRetentionDays ?? _defaultRawRetentionDays;
-			_defaultAggregateRetentionDays = _options.DefaultAggregateRetentionDays ?? _defaultAggregateRetentionDays;
-			_defaultDatabaseSizeLimitMiB = _options.DefaultDatabaseSizeLimitMiB ?? _defaultDatabaseSizeLimitMiB;
+			observationQueue = new ConcurrentQueue<Observation>();
+			eventQueue = new ConcurrentQueue<EventInputValue>();
+			writeLock = new System.Threading.SemaphoreSlim(1, 1);
+			this.logger = logger;
+			this.options = options.Value;
+			rawRetentionDays = this.options.DefaultRawRetentionDays ?? rawRetentionDays;
+			aggregateRetentionDays = this.options.DefaultAggregateRetentionDays ?? aggregateRetentionDays;
+			_defaultDatabaseSizeLimitMiB = this.options.DefaultDatabaseSizeLimitMiB ?? _defaultDatabaseSizeLimitMiB;
 
-			if (_options.LocalTimeZone == null)
+			if (this.options.LocalTimeZone == null)
 			{
 				// Set time zone
 				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
@@ -64,26 +66,26 @@ namespace Neutron.DataAccess.DuckDb
 					// id.
 					TimeZoneInfo.TryConvertWindowsIdToIanaId(TimeZoneInfo.Local.Id, out string iana);
 					
-					_localTimeZone = iana ?? TimeZoneInfo.Utc.Id;
+					localTimeZone = iana ?? TimeZoneInfo.Utc.Id;
 				}
 				else
 				{
-					_localTimeZone = TimeZoneInfo.Local.Id;
+					localTimeZone = TimeZoneInfo.Local.Id;
 				}
 			}
 			else
 			{
-				_localTimeZone = _options.LocalTimeZone;
+				localTimeZone = this.options.LocalTimeZone;
 			}
 			DuckDBConnectionStringBuilder builder = new()
 			
 			{
-				ConnectionString = Environment.ExpandEnvironmentVariables(_options.ConnectionString)
+				ConnectionString = Environment.ExpandEnvironmentVariables(this.options.ConnectionString)
 			};
 			// Create all directories necessary if they don't exist, and this is a file database
 			if (builder.DataSource.Contains("memory"))
 			{
-				_isInMemory = true;
+				isInMemory = true;
 			}
 			else
 			{
@@ -97,11 +99,11 @@ namespace Neutron.DataAccess.DuckDb
 			}
 
 			// Initialize database creation (synchronous)
-			_connectionPool = new DuckDbConnectionPool(builder.ConnectionString, _options.ForceSync == true ? 1: _options.ConnectionPoolSize ?? 4, InitializeConnection);
+			connectionPool = new DuckDbConnectionPool(builder.ConnectionString, this.options.ForceSync == true ? 1: this.options.ConnectionPoolSize ?? 4, InitializeConnection);
 
 				// Table creation runs synchronously in the constructor, so the schema exists
 				// before ExecuteAsync starts or any query is served.
-				using (PooledDuckDbConnection conn = _connectionPool.GetConnection())
+				using (PooledDuckDbConnection conn = connectionPool.GetConnection())
 				{
 					using (DuckDBCommand command = conn.CreateCommand())
 					{
@@ -113,6 +115,8 @@ namespace Neutron.DataAccess.DuckDb
 						CreateTables(conn);
 					}
 				}
+				SetRetentionPeriod(new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays), true).GetAwaiter().GetResult();
+				SetDatabaseSizeLimitMiB(_defaultDatabaseSizeLimitMiB, true).GetAwaiter().GetResult();
 			}
 
 		private static void InitializeConnection(PooledDuckDbConnection conn)
@@ -120,9 +124,9 @@ namespace Neutron.DataAccess.DuckDb
 			using (DuckDBCommand pragmaCommand = conn.CreateCommand())
 			{
 				// The JSON extension must be loaded on every pooled connection, because the
-				// metadata values are typed JSON.
+				// metadata values are typed JSON. It is built into the DuckDB library, so it is
+				// loaded without an install, which would download it.
 				pragmaCommand.CommandText = @"
-					INSTALL json;
 					LOAD json;
 				";
 				pragmaCommand.ExecuteNonQuery();
@@ -179,26 +183,68 @@ namespace Neutron.DataAccess.DuckDb
 					);";
 					command.ExecuteNonQuery();
 
+					// Observations and events are kept whole, as JSON, in one raw table; the series
+					// and aggregates that the queries read are views over it.
+					command.CommandText = @"
+					CREATE TABLE IF NOT EXISTS " + RawRecord.Prefix + @" (
+						kind VARCHAR,
+						id UUID,
+						source_id VARCHAR,
+						timestamp TIMESTAMP,
+						data JSON,
+						ingested_at TIMESTAMPTZ DEFAULT current_timestamp
+					);
+					CREATE OR REPLACE VIEW observations AS
+						SELECT id, source_id, timestamp, data FROM " + RawRecord.Prefix + @" WHERE kind = 'observation';
+					CREATE OR REPLACE VIEW measurement_values AS
+						SELECT o.source_id AS SourceId, v.key AS MetricId, o.timestamp AS Timestamp, v.value AS Value
+						FROM observations o, json_each(o.data, '$.measurements') v WHERE v.key IS NOT NULL;
+					CREATE OR REPLACE VIEW classification_values AS
+						SELECT o.source_id AS SourceId, v.key AS MetricId, o.timestamp AS Timestamp, v.value AS Value
+						FROM observations o, json_each(o.data, '$.classifications') v WHERE v.key IS NOT NULL;
+					CREATE OR REPLACE VIEW identification_values AS
+						SELECT o.source_id AS SourceId, v.key AS MetricId, o.timestamp AS Timestamp, v.value AS Value
+						FROM observations o, json_each(o.data, '$.identifications') v WHERE v.key IS NOT NULL;
+					CREATE OR REPLACE VIEW image_values AS
+						SELECT o.source_id AS SourceId, v.key AS MetricId, o.timestamp AS Timestamp, v.value AS Value
+						FROM observations o, json_each(o.data, '$.images') v WHERE v.key IS NOT NULL;
+					CREATE OR REPLACE VIEW event_values AS
+						SELECT source_id AS SourceId, data->>'type' AS MetricId, timestamp AS Timestamp, data->'content' AS Value
+						FROM " + RawRecord.Prefix + @" WHERE kind = 'event';
+					CREATE OR REPLACE VIEW measurements AS
+						SELECT SourceId AS source_id, MetricId AS metric_id, Timestamp AS timestamp,
+							TRY_CAST(Value->>'value' AS DOUBLE) AS value
+						FROM measurement_values;
+					CREATE OR REPLACE VIEW classifications AS
+						SELECT SourceId AS source_id, MetricId AS metric_id, Timestamp AS timestamp, Value->>'value' AS class_name,
+							json_object(coalesce(Value->>'value', ''), 1)::VARCHAR AS counts
+						FROM classification_values;
+					CREATE OR REPLACE VIEW resolutions (resolution, width) AS VALUES
+						('MINUTE', INTERVAL 1 MINUTE), ('FIVEMINUTES', INTERVAL 5 MINUTE), ('QUARTERHOUR', INTERVAL 15 MINUTE),
+						('HALFHOUR', INTERVAL 30 MINUTE), ('HOUR', INTERVAL 1 HOUR), ('DAY', INTERVAL 1 DAY), ('MONTH', INTERVAL 1 MONTH);
+					CREATE OR REPLACE VIEW measurements_agg AS
+						WITH gaps AS (
+							SELECT *, epoch(timestamp - lag(timestamp) OVER (PARTITION BY source_id, metric_id ORDER BY timestamp)) AS gap
+							FROM measurements)
+						SELECT source_id, metric_id, resolution, time_bucket(width, gaps.timestamp) AS timestamp,
+							count(value) AS cnt, avg(value) AS avg_value, min(value) AS min_value, max(value) AS max_value,
+							sum(value) AS sum_value, arg_max(value, gaps.timestamp) AS last_value, max(gaps.timestamp) AS last_ts,
+							arg_max(gap, gaps.timestamp) AS gap_duration, max(gap) AS worst_gap, sum(gap) AS sum_gap_durations
+						FROM gaps CROSS JOIN resolutions
+						GROUP BY source_id, metric_id, resolution, time_bucket(width, gaps.timestamp);
+					CREATE OR REPLACE VIEW classifications_agg AS
+						WITH per_class AS (
+							SELECT source_id, metric_id, resolution, time_bucket(width, classifications.timestamp) AS timestamp,
+								coalesce(class_name, '') AS class_name, count(*) AS n
+							FROM classifications CROSS JOIN resolutions
+							GROUP BY source_id, metric_id, resolution, time_bucket(width, classifications.timestamp), coalesce(class_name, ''))
+						SELECT source_id, metric_id, resolution, timestamp, json_group_object(class_name, n)::VARCHAR AS counts
+						FROM per_class
+						GROUP BY source_id, metric_id, resolution, timestamp;";
+					command.ExecuteNonQuery();
+
 				  }
 			}
-
-		/// <summary>
-		/// The loop only waits, 30 seconds at a time, until shutdown. Cancelling the delay is
-		/// swallowed so the loop exits through its condition rather than by throwing.
-		/// </summary>
-		protected override async Task ExecuteAsync(CancellationToken stoppingToken)
-		{
-			while (!stoppingToken.IsCancellationRequested)
-			{
-				try
-				{
-					await Task.Delay(TimeSpan.FromSeconds(30), stoppingToken);
-				}
-				catch (OperationCanceledException)
-				{
-				}
-			}
-		}
 
 		public override void Dispose()
 		{
@@ -219,7 +265,7 @@ namespace Neutron.DataAccess.DuckDb
 			if (disposing)
 			{
 				base.Dispose();
-				_connectionPool.Dispose();
+				connectionPool.Dispose();
 			}
 			_disposed = true;
 		}
@@ -257,38 +303,15 @@ namespace Neutron.DataAccess.DuckDb
 			);
 		}
 
-		/// <summary>
-		/// Records are only queued here and are not written to the database by this call.
-		/// </summary>
-		public async Task Record(IEnumerable<Observation> observations, bool isHistorical = false)
-		{
-			foreach (var observation in observations)
-				_observationQueue.Enqueue(observation);
-		}
-		public async Task Record(IEnumerable<EventInputValue> events)
-		{
-
-			foreach (var @event in events)
-					_eventQueue.Enqueue(@event);
-
-		}
-
 		public async Task<Observation?> GetObservationById(Guid id)
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			try
 			{
-				using (DuckDBCommand command = conn.CreateCommand())
-				{
-					command.CommandText =
-						$"SELECT * FROM observations_raw WHERE observation_id = $1 LIMIT 1;";
-					command.Parameters.Add(new DuckDBParameter(id));
-					using (var reader = await command.ExecuteReaderAsync())
-					{
-						if (reader.Read() == false)
-							return null;
-						return reader.AsObservation();
-					}
-				}
+				return await GetObservation(id);
+			}
+			catch (KeyNotFoundException)
+			{
+				return null;
 			}
 		}
 
@@ -300,16 +323,16 @@ namespace Neutron.DataAccess.DuckDb
 		{
 			return await Task.WhenAll(queries.Select(qry => qry.Resolution.ToUpper() switch
 			{
-				"RAW" => this.QueryRawSeries(qry, timeStart, timeEnd),
-				"MINUTE" => this.QueryMetricTimeSeries(qry, timeStart, timeEnd),
-				"FIVEMINUTES" => this.QueryEventSeries(qry, timeStart, timeEnd),
+				"RAW" when qry.MetricType == MetricType.Event => this.QueryEventSeriesAsync(qry, timeStart, timeEnd),
+				"RAW" => this.GetMetricAsync(qry, timeStart, timeEnd),
+				"MINUTE" or "FIVEMINUTES" or "QUARTERHOUR" or "HALFHOUR" or "HOUR" or "DAY" or "MONTH" => this.RetrieveTimeSeries(qry with { Resolution = qry.Resolution.ToUpper() }, timeStart, timeEnd),
 				_ => throw new QueryException($"Unrecognized time resolution {qry.Resolution.ToUpper()}")
 			}));
 
 		}
 
 		/// <summary>
-		/// Column 0 must hold the timestamp as an Int64 and column 1 the value. A database NULL
+		/// Column 0 must hold the timestamp and column 1 the value. A database NULL
 		/// becomes nullValue. Other values are converted with Convert.ChangeType, so for example a
 		/// DOUBLE read as float is narrowed.
 		/// </summary>
@@ -320,14 +343,14 @@ namespace Neutron.DataAccess.DuckDb
 			while (await reader.ReadAsync())
 			{
 				value = reader.IsDBNull(1) ? nullValue : (T)Convert.ChangeType(reader.GetFieldValue<object>(1), typeof(T));
-				dataPoints.Add(new(reader.GetInt64(0), value));
+				dataPoints.Add(new(reader.GetDateTime(0), value));
 
 			}
 			return dataPoints;
 		}
 		public async Task<RetentionPeriod> GetRetentionPeriod()
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 
 				using (DuckDBCommand command = conn.CreateCommand())
@@ -335,14 +358,9 @@ namespace Neutron.DataAccess.DuckDb
 					command.CommandText = $"SELECT value FROM metadata WHERE key = 'retention_period';";
 					using (var reader = await command.ExecuteReaderAsync())
 					{
-						// The JSON fields are read straight from the first row, whether or not
-						// ReadAsync found one.
-						await reader.ReadAsync();
-						return new RetentionPeriod()
-						{
-							RawDays = reader.GetJsonData("RawDays"),
-							AggregateDays = reader.GetJsonData("AggregateDays"),
-						};
+						if (!await reader.ReadAsync())
+							return new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays);
+						return reader.GetJsonData<RetentionPeriod>();
 					}
 				}
 			}
@@ -350,16 +368,18 @@ namespace Neutron.DataAccess.DuckDb
 
 		public async Task SetRetentionPeriod(RetentionPeriod retentionPeriod, bool ifNotExist)
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 
 				using (DuckDBCommand command = conn.CreateCommand())
 				{
-					command.CommandText = "INSERT OR REPLACE INTO metadata (key, value) VALUES ('retention_period' , $1);";
+					command.CommandText = ifNotExist
+						? "INSERT OR IGNORE INTO metadata (key, value) VALUES ('retention_period', $1);"
+						: "INSERT OR REPLACE INTO metadata (key, value) VALUES ('retention_period' , $1);";
 					// The whole RetentionPeriod is stored as one JSON document under the
 					// 'retention_period' key, with the web defaults (camelCase names) and named
 					// float literals such as NaN allowed.
-					command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(retentionPeriod, _jsonOptions)));
+					command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(retentionPeriod, JsonOptions)));
 					await command.ExecuteNonQueryAsync();
 				}
 			}
@@ -367,7 +387,7 @@ namespace Neutron.DataAccess.DuckDb
 
 		public async Task ClearDatabase()
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 				using (DuckDBCommand command = conn.CreateCommand())
 				{
@@ -379,13 +399,19 @@ namespace Neutron.DataAccess.DuckDb
 
 					command.CommandText = "DELETE FROM observations_1m;";
 					await command.ExecuteNonQueryAsync();
+
+					command.CommandText = "DELETE FROM events_sum_1m;";
+					await command.ExecuteNonQueryAsync();
+
+					command.CommandText = "DELETE FROM " + RawRecord.Prefix + ";";
+					await command.ExecuteNonQueryAsync();
 				}
 			}
 		}
 
 		public async Task<long?> GetDatabaseSizeMiB()
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 				using (DuckDBCommand command = conn.CreateCommand())
 				{
@@ -395,40 +421,45 @@ namespace Neutron.DataAccess.DuckDb
 					{
 						return null;
 					}
-					return (reader.GetInt64(4));
+					// A file database counts its blocks; an in-memory one has none and reports the
+					// memory it uses as text, such as "172.0 KiB". Any partial MiB counts as a whole one.
+					double? bytes = isInMemory ? ParseByteSize(reader.GetString(7)) : (double)reader.GetInt64(2) * reader.GetInt64(3);
+					return bytes.HasValue ? (long)Math.Ceiling(bytes.Value / 1048576.0) : null;
 				}
 			}
 		}
 
 		public async Task<long?> GetDatabaseSizeLimitMiB()
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 				using (DuckDBCommand command = conn.CreateCommand())
 				{
-					// If the key is missing, no row is read and the method returns null, so
-					// callers must fall back to _defaultDatabaseSizeLimitMiB themselves.
+					// The default limit is stored at start, so the key is missing only if that
+					// failed; then no row is read and the method returns null.
 					command.CommandText = "SELECT value FROM metadata WHERE key = 'database_size_limit_MiB';";
 					using var reader = await command.ExecuteReaderAsync();
 					if (!reader.Read())
 					{
 						return null;
 					}
-					return reader.GetJsonData<long>();
+					return reader.GetJsonData<long?>();
 				}
 			}
 		}
 
 		public async Task SetDatabaseSizeLimitMiB(long? limitMiB, bool ifNotExist)
 		{
-			using (PooledDuckDbConnection conn = await _connectionPool.GetConnectionAsync())
+			using (PooledDuckDbConnection conn = await connectionPool.GetConnectionAsync())
 			{
 				using (DuckDBCommand command = conn.CreateCommand())
 				{
 
-					command.CommandText = "INSERT OR REPLACE INTO metadata (key, value) VALUES ('database_size_limit_MiB', $1);";
+					command.CommandText = ifNotExist
+						? "INSERT OR IGNORE INTO metadata (key, value) VALUES ('database_size_limit_MiB', $1);"
+						: "INSERT OR REPLACE INTO metadata (key, value) VALUES ('database_size_limit_MiB', $1);";
 					// A null limit serializes to JSON null and is still stored under the key.
-					command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(limitMiB, _jsonOptions)));
+					command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(limitMiB, JsonOptions)));
 					await command.ExecuteNonQueryAsync();
 				}
 			}
@@ -449,11 +480,11 @@ namespace Neutron.DataAccess.DuckDb
 
 			double factor = parts[1].ToLowerInvariant() switch
 			{
-				"b" => 1d,
-				"kb" => 1024d,
-				"mb" => 1024d * 1024d,
-				"gb" => 1024d * 1024d * 1024d,
-				"tb" => 1024d * 1024d * 1024d * 1024d,
+				"b" or "bytes" => 1d,
+				"kb" or "kib" => 1024d,
+				"mb" or "mib" => 1024d * 1024d,
+				"gb" or "gib" => 1024d * 1024d * 1024d,
+				"tb" or "tib" => 1024d * 1024d * 1024d * 1024d,
 				_ => 0d
 			};
 

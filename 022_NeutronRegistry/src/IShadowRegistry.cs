@@ -75,4 +75,12 @@ public interface IShadowRegistry
 	/// Resets the ShadowRegistry clearing out all existing sources.
 	/// </summary>
 	void Reset();
+
+	/// <summary>
+	/// Removes a source and the sources under it.
+	/// </summary>
+	/// <param name="sourceId">The source id.</param>
+	/// <returns>The removed source's info.</returns>
+	/// <exception cref="KeyNotFoundException"><paramref name="sourceId"/> is not registered.</exception>
+	IShadowDeviceInfo Remove(string sourceId);
 }

@@ -47,14 +47,12 @@ public class SourceRegistryController : Controller
     }
 
     [HttpDelete("sources/{id}")]
-    // ReSharper disable once UnusedParameter.Global
     public ActionResult<SourceNodeDto> DeleteSourceInfo(string id)
     {
-        // The handler always throws NotImplementedException, which the KeyNotFoundException catch
-        // does not handle, so NotFound is never returned here.
+        // Removing an unknown id throws KeyNotFoundException, which answers NotFound.
         try
         {
-            throw new NotImplementedException();
+            return Ok(_service.Remove(id).ToDto(_dataResolutions));
         }
         catch (KeyNotFoundException)
         {

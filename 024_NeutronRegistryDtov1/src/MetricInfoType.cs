@@ -12,6 +12,7 @@ namespace Neutron.Registry.Dto.v1
         Image,
         Counter, 
         Text,
-        Location
+        Location,
+        ResultSequence
     }
 }

@@ -48,14 +48,16 @@ public class RegistryService : BackgroundService
         // throwing from the wait.
         while (await timer.WaitForNextTickAsync(stoppingToken))
         {
-            // Devices not seen for 90 days are removed on every tick, and the cutoff uses local
-            // time.
-            _registry.CleanRegistry(DateTime.Now.Subtract(TimeSpan.FromDays(90)));
+            // Devices not seen for 90 days are removed on every tick.
+            _registry.CleanRegistry(DateTime.UtcNow.Subtract(TimeSpan.FromDays(90)));
 
             // When a transaction cannot be started, the save is skipped and the flag stays set, so
             // it is retried on the next tick.
             if (_newModel && _database.BeginTrans())
             {
+                // Cleared before the devices are read, so a model update that arrives during the
+                // save is stored on the next tick.
+                _newModel = false;
                 var devices = _registry.GetAllDevices(true);
                 try
                 {
@@ -66,9 +68,6 @@ public class RegistryService : BackgroundService
                         , 5000
                     );
                     _database.Commit();
-                    // The flag is cleared only after a successful commit. A model update that
-                    // arrives during the save is lost if this line runs after it.
-                    _newModel = false;
                 }
                 catch (LiteException)
                 {

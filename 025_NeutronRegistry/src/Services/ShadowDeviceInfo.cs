@@ -45,5 +45,6 @@ public class ShadowDeviceInfo : IShadowDeviceInfo
         LastHeartbeatTime = state.LastHeartbeatTime;
         LastUpdateTime = state.LastModelUpdate;
         Model = state.Model;
+        LastHeartbeat = state.LastHeartbeat;
     }
 }

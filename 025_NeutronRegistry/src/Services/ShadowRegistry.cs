@@ -160,6 +160,22 @@ public class ShadowRegistry : IShadowRegistry
         InitializeWithRootModel();
     }
 
+    /// <summary>
+    /// Removes a device and the devices under it; an unknown id throws KeyNotFoundException.
+    /// </summary>
+    public IShadowDeviceInfo Remove(string sourceId)
+    {
+        var info = GetInfo(sourceId);
+        foreach (var child in info.Children)
+        {
+            Remove(child.Identity.UniqueId);
+        }
+
+        _registry.TryRemove(sourceId, out _);
+        ModelUpdated?.Invoke(this, EventArgs.Empty);
+        return info;
+    }
+
     private void InitializeWithRootModel()
     {
         // Generate root model

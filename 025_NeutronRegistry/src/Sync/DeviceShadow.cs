@@ -60,7 +60,7 @@ internal class DeviceShadow
         {
             _model = model;
             _shadowIdentity = new ShadowIdentity(model.Identity);
-            _lastModelUpdate = DateTime.Now;
+            _lastModelUpdate = DateTime.UtcNow;
 
             _children = model.Children.Select(x => x.Identity.UniqueId);
         }
@@ -93,8 +93,7 @@ internal class DeviceShadow
     {
         lock (_lock)
         {
-            // Heartbeat time is local, while the constructor sets UTC.
-            _lastHeartbeat = DateTime.Now;
+            _lastHeartbeat = DateTime.UtcNow;
             _heartbeat = heartbeat;
         }
     }

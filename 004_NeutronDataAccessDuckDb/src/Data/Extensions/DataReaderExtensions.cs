@@ -1,4 +1,5 @@
 using System.Data.Common;
+using System.Text.Json;
 
 namespace Data.Extensions;
 
@@ -12,4 +13,10 @@ internal static class DataReaderExtensions
     /// </summary>
     public static T? GetFieldOrDefault<T>(this DbDataReader reader, int ordinal) =>
         reader.IsDBNull(ordinal) ? default : reader.GetFieldValue<T>(ordinal);
+
+    /// <summary>
+    /// Reads a JSON column (web naming, as the values are written) into T; JSON null yields default(T).
+    /// </summary>
+    public static T? GetJsonData<T>(this DbDataReader reader, int ordinal = 0) =>
+        JsonSerializer.Deserialize<T>(reader.GetString(ordinal), JsonSerializerOptions.Web);
 }

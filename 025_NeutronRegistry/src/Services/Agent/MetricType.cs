@@ -12,4 +12,5 @@ public enum MetricType
     Text = 5,
     Image = 6,
     Location = 7,
+    ResultSequence = 8,
 }

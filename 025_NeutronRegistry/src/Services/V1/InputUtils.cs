@@ -6,6 +6,7 @@ using Neutron.Models.Observations;
 using Google.Protobuf;
 using Neutron.Utils;
 using Neutron.Registry.Services.Agent;
+using MetricType = Neutron.Registry.Services.Agent.MetricType;
 
 namespace Neutron.Registry.Services.V1;
 
@@ -105,7 +106,7 @@ public abstract class InputUtils
         result.Data.Add(new SyncData
         {
             Access = Access.Write,
-            SyncKey = "opcTagLoomData",
+            SyncKey = ShadowGlobals.Source.Metadata.MetricDetails,
             InitialValue = new SyncValue
             {
                 JsonValue = SerializeToJsonByteString(dictDetails)
