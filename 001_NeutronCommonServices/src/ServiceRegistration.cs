@@ -12,6 +12,7 @@ using Neutron.Models;
 using Neutron.Models.Observations;
 using Neutron.Query.Services;
 using Neutron.Query;
+using Neutron.Query.Dto;
 using Neutron.Registry;
 using Neutron.Registry.Services;
 using Neutron.Registry.Services.V1;

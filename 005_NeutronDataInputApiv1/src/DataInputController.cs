@@ -23,7 +23,7 @@ public class DataInputController : Controller
         _connectionManager = connectionManager;
     }
 
-    [HttpPost("observations")]
+    [HttpPost("observations", Name = nameof(AddObservations))]
     public async Task<ActionResult<ObservationInputDto>> AddObservations([FromBody] ObservationInputDto[] observations)
     {
         return await SaveObservations(observations, false);

@@ -65,7 +65,7 @@ namespace Neutron.DataInput.Pipes
             if (message.MessageContentCase == EdgeMessage.MessageContentOneofCase.Metadata)
             {
                 _logger.LogTrace("Received Data Input Metadata for Source [{sourceId}] and Trigger [{triggerId}] at [{timestamp}]",
-                    message.SourceId, message.Trigger.Id, message.Timestamp);
+                    message.SourceId, message.Trigger?.Id, message.Timestamp);
             }
             else
             {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ClassificationValue = Neutron.Models.Observations.ClassificationValue;
+using ErrorInfo = Neutron.Models.Observations.ErrorInfo;
 using IdentificationValue = Neutron.Models.Observations.IdentificationValue;
 using MeasurementValue = Neutron.Models.Observations.MeasurementValue;
 using TriggerClassificationValue = Cognex.Edge.Messages.Trigger.ClassificationValue;
@@ -119,19 +120,19 @@ public static class ConversionUtils
             }
         }
 
-        return new Observation(observationId, timestamp, new SourceInfo(sourceId, null, null, null, null, null), null, parentJobId: trigger.Job?.JobId, Array.Empty<ErrorInfo>(), measurements: measurements, classifications: classifications, identifications: identifications, images: images);
+        return new Observation(observationId, timestamp, new SourceInfo(sourceId, null, null, null, null, null), null, JobId: trigger.Job?.JobId, Array.Empty<ErrorInfo>(), Measurements: measurements, Classifications: classifications, Identifications: identifications, Images: images);
     }
 
     /// <summary>
     /// A null v with no error gives an ImageValue with a null Url.
     /// </summary>
     private static ImageValue ToImageValue(this ImageRefValue? v) =>
-        v is not { Error: not null } ? new ImageValue(v?.Url) : new(Error: v.Error.Code);
+        v is not { Error: not null } ? new ImageValue(v?.Url) : new(null, ErrorCode: v.Error.Code);
 
     private static IdentificationValue ToIdentificationValue(this TextValue? v) =>
-        v is not { Error: not null } ? new IdentificationValue(v?.Text) : new(Error: v.Error.Code);
+        v is not { Error: not null } ? new IdentificationValue(v?.Text) : new(null, ErrorCode: v.Error.Code);
     private static IdentificationValue ToIdentificationValue(this TriggerIdentificationValue? v) =>
-        v is not { Error: not null } ? new IdentificationValue(v?.Identifier) : new(Error: v.Error.Code);
+        v is not { Error: not null } ? new IdentificationValue(v?.Identifier) : new(null, ErrorCode: v.Error.Code);
 
     /// <summary>
     /// A value with an Error set becomes an error-only classification. Otherwise only SingleClass
@@ -144,12 +145,12 @@ public static class ConversionUtils
             TriggerClassificationValue.MetricTypeOneofCase.Probabilities => null,
             TriggerClassificationValue.MetricTypeOneofCase.None => null,
             TriggerClassificationValue.MetricTypeOneofCase.Classes or _ => throw new ArgumentOutOfRangeException(),
-        } : new (Error: v.Error.Code);
+        } : new (null, ErrorCode: v.Error.Code);
 
     /// <summary>
     /// The limits read v's fields without a null check, so a null v with no error throws here.
     /// </summary>
-    private static MeasurementValue ToMeasurementValue(this TriggerMeasurementValue? v) => v is not { Error: not null } ? new MeasurementValue(v?.Value, null, new MeasurementLimits(v.WarningLow, v.WarningHigh, v.CriticalLow, v.CriticalHigh)) : new MeasurementValue(Error: v.Error.Code);
+    private static MeasurementValue ToMeasurementValue(this TriggerMeasurementValue? v) => v is not { Error: not null } ? new MeasurementValue(v?.Value, null, new MeasurementLimits(v.WarningLow, v.WarningHigh, v.CriticalLow, v.CriticalHigh)) : new MeasurementValue(null, ErrorCode: v.Error.Code);
 
     /// <summary>
     /// Lowers only the first character, and only when the string is not all upper case. "PartCount"

@@ -35,7 +35,7 @@ public class DataInputV1Service : BackgroundService, IDataInputV1Service
         _logger = logger ?? new NullLogger<DataInputV1Service>();
     }
     
-    public async Task Process(Observation[] observations, bool fromV2 = false, bool isHistorical = false)
+    public async Task Process(Observation[] observations, bool isHistorical = false, bool isInternal = false)
     {
         // The activity is disposed when the method exits, so the span covers validation, registry
         // updates and recording, including when validation throws.
@@ -55,7 +55,7 @@ public class DataInputV1Service : BackgroundService, IDataInputV1Service
             throw new ValidationException("Observation array validation failed", observationsValidationResult.Errors);
         
         //Unless we are getting data from V2, update V1
-        if (!fromV2)
+        if (!isInternal)
         {
             // Registry updates run one observation at a time before recording; if one throws,
             // earlier updates stay applied and nothing is recorded.

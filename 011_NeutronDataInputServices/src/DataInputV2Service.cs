@@ -3,6 +3,7 @@ using Google.Protobuf;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using Neutron.DataInput.Common;
 using Neutron.Models.Observations;
 using Neutron.Registry;
 
@@ -125,18 +126,21 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
             // The device's critical temperature travels with the reading as its high critical
             // limit.
             obs.Add(Constants.LocalSystemKeys.Temperature, new MeasurementValue(
-                measurement: resourceUtilization.Temperature.TemperatureC,
-                limits: new MeasurementLimits(
-                    highCriticalLimit: resourceUtilization.Temperature.TemperatureCriticalC)));
+                Value: resourceUtilization.Temperature.TemperatureC,
+                Limits: new MeasurementLimits(null, null, null,
+                    CriticalHigh: resourceUtilization.Temperature.TemperatureCriticalC)));
         }
 
         // The device's message timestamp is used rather than the receive time, and each heartbeat
         // gets a fresh id.
         var obj = new Observation(
-            id: Guid.NewGuid(),
-            timestamp: v.Timestamp.ToDateTime(),
-            sourceInfo: new SourceInfo(sourceId: v.SourceId),
-            measurements: obs);
+            Id: Guid.NewGuid(),
+            Timestamp: v.Timestamp.ToDateTime(),
+            SourceInfo: new SourceInfo(Id: v.SourceId),
+            ParentId: null,
+            JobId: null,
+            Errors: null,
+            Measurements: obs);
         dataInputV1Service.Process(new[] { obj }, isInternal: true);
     }
 }

@@ -120,7 +120,7 @@ public class QueryController : Controller
         var res = await _queryService.ExecuteMetricsQuery(
             [sourceId],
             [
-                new MetricQueryOptions(metricId, MetricType.Image, "latest", 1)
+                new MetricQueryOptions(metricId, MetricType.Image, "RAW", 1)
             ],
             timestamp,
             timestamp + TimeSpan.FromMilliseconds(1));

@@ -40,25 +40,25 @@ public record ObservationDto
     /// <summary>
     /// Any errors that occurred while processing this observation.
     /// </summary>
-    public ErrorInfoDto[] Errors { get; init; }
+    public ErrorInfoDto[] Errors { get; set; }
 
     /// <summary>
     /// Named time series values of type <see cref="MeasurementValueDto"/>.
     /// </summary>
-    public Dictionary<string, MeasurementValueDto> Measurements { get; init; }
+    public Dictionary<string, MeasurementValueDto> Measurements { get; set; }
 
     /// <summary>
     /// Named time series values of type <see cref="ClassificationValueDto"/>.
     /// </summary>
-    public Dictionary<string, ClassificationValueDto> Classifications { get; init; }
+    public Dictionary<string, ClassificationValueDto> Classifications { get; set; }
 
     /// <summary>
     /// Named time series values of type <see cref="IdentificationValueDto"/>.
     /// </summary>
-    public Dictionary<string, IdentificationValueDto> Identifications { get; init; }
+    public Dictionary<string, IdentificationValueDto> Identifications { get; set; }
 
     /// <summary>
     /// Named time series values of type <see cref="ImageValueDto"/>.
     /// </summary>
-    public Dictionary<string, ImageValueDto> Images { get; init; }
+    public Dictionary<string, ImageValueDto> Images { get; set; }
 }

@@ -6,7 +6,7 @@ using Neutron.DataAccess;
 using Neutron.Models.Observations;
 using Neutron.Models.Queries;
 using Neutron.Models.TimeSeries;
-using Neutron.Utils.Telemetry;
+using static Neutron.Utils.Telemetry;
 
 namespace Neutron.Query.Services;
 

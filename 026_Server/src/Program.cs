@@ -39,7 +39,7 @@ internal class Program {
 
 		var corsPolicyName = "allowAll";
 
-		TelemetryUtils.Setup(builder, applicationName);
+		TelemetryUtils.Setup(builder, applicationName, AppInfo.ApplicationVersion);
 
 		// Added after TelemetryUtils.Setup, so command-line values are the last source and
 		// override any earlier setting.
@@ -47,15 +47,13 @@ internal class Program {
 
 		// Enums travel as names, null members are left out, and NaN or Infinity are written as
 		// named strings, which plain JSON numbers cannot hold.
-		builder.Services.Configure<JsonOptions>(options => {
+		builder.Services.Configure<Microsoft.AspNetCore.Mvc.JsonOptions>(options => {
 			options.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter());
 			options.JsonSerializerOptions.DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull;
 			options.JsonSerializerOptions.NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals;
 		});
 
-		// A missing key reads as false, so versioning stays off unless configured.
-		ServiceRegistration<Program>.RegisterCommonServices(builder, useMinimalHandlers: true,
-			useVersioning: builder.Configuration.GetValue<bool>("serviceRegistration:useVersioning"));
+		ServiceRegistration<Program>.RegisterCommonServices(builder, isSatellite: true);
 
 		builder.Services.Configure<DuckDbOptions>(builder.Configuration.GetSection("databaseOptions"));
 
@@ -111,7 +109,7 @@ internal class Program {
 
 		// Configure the HTTP request pipeline.
 		if (app.Configuration.GetValue<bool>("serviceRegistration:useOpenApi", false)) {
-			OpenApi.SetupSwaggerUi(app, new OpenApi.SwaggerEndPoint("OperatorHmiApi1", "v1"));
+			OpenApi.SetupSwaggerUi(app, new OpenApi.SwaggerEndPoint("/swagger/v1.0.0/swagger.json", "v1"));
 		}
 
 		// Must use the policy name registered above.
@@ -131,10 +129,11 @@ internal class Program {
 			openApiFilesPath = Path.Combine(contentRootPath, @"..\Api\Generated\" /* Relative path for streamlined development (not for production) */);
 		}
 
-		// PhysicalFileProvider needs an absolute path to an existing folder and throws otherwise,
+		// A relative path is taken from the application folder. PhysicalFileProvider needs an
+		// existing folder and throws otherwise,
 		// so a bad configured path stops startup here.
 		app.UseFileServer(new FileServerOptions() {
-			FileProvider = new PhysicalFileProvider(openApiFilesPath),
+			FileProvider = new PhysicalFileProvider(Path.Combine(AppContext.BaseDirectory, openApiFilesPath)),
 			RequestPath = new PathString("/api/swagger")
 		});
 

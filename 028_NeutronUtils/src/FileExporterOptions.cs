@@ -32,9 +32,9 @@ namespace Neutron.Utils
         public string LogsDirectory
         {
             get => _logsDirectory;
-            // Variables such as %TEMP% are expanded when the value is set, so the stored path is
-            // already resolved.
-            set => _logsDirectory = Environment.ExpandEnvironmentVariables(value);
+            // Variables such as %TEMP% are expanded and a relative path is taken from the current
+            // directory when the value is set, so the stored path is already resolved.
+            set => _logsDirectory = Path.GetFullPath(Environment.ExpandEnvironmentVariables(value));
         }
 
         public string FileNamePrefix

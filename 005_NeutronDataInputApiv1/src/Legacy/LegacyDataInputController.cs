@@ -36,9 +36,9 @@ public class LegacyDataInputController : Controller
             await _service.Process([obs]);
 
             // The location is built from the route named after
-            // ObservationInputController.AddObservation, so renaming that action changes this
+            // DataInputController.AddObservations, so renaming that action changes this
             // response.
-            return CreatedAtRoute(nameof(ObservationInputController.AddObservation), new { obs.Id }, new { });
+            return CreatedAtRoute(nameof(DataInputController.AddObservations), new { obs.Id }, new { });
         }
         finally
         {   
@@ -67,7 +67,7 @@ public class LegacyDataInputController : Controller
 
         await _service.Process([newObs]);
 
-        return CreatedAtRoute(nameof(ObservationInputController.AddObservation), new { newObs.Id }, new { });
+        return CreatedAtRoute(nameof(DataInputController.AddObservations), new { newObs.Id }, new { });
     }
 
     /// <summary>

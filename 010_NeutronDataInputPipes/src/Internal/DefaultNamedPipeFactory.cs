@@ -24,7 +24,7 @@ namespace Neutron.DataInput.Pipes.Internal
         /// Initializes a new instance of the <see cref="DefaultNamedPipeFactory"/> class.
         /// </summary>
         /// <param name="pipeName">The name of the named pipe.</param>
-        protected DefaultNamedPipeFactory(string pipeName, ILogger<DefaultNamedPipeFactory>? logger = null)
+        public DefaultNamedPipeFactory(string pipeName = DefaultPipeName, ILogger<DefaultNamedPipeFactory>? logger = null)
         {
             this.logger = logger ?? new Microsoft.Extensions.Logging.Abstractions.NullLogger<DefaultNamedPipeFactory>();
             this.pipeName = pipeName;
