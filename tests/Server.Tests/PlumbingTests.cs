@@ -41,3 +41,60 @@ public class PlumbingTests(ServerFixture server)
         Assert.Equal(HttpStatusCode.OK, (await server.Client.GetAsync("/api/swagger/README.txt")).StatusCode);
     }
 }
+
+[Collection("server")]
+public class SettingsTests(ServerFixture server)
+{
+    [Fact]
+    public void UnknownLoggingExporterStopsTheStart()
+    {
+        Environment.SetEnvironmentVariable("OpenTelemetryConfigurationProperties__LoggingExporters__0", "bogus");
+        try
+        {
+            using var factory = new Microsoft.AspNetCore.Mvc.Testing.WebApplicationFactory<Neutron.Satellite.Server.Program>();
+
+            var error = Assert.ThrowsAny<Exception>(() => factory.CreateClient());
+            Assert.Contains("Invalid logging exporter: bogus", error.ToString());
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("OpenTelemetryConfigurationProperties__LoggingExporters__0", null);
+        }
+    }
+
+    [Fact]
+    public async Task ManualGcAndResourceMonitoringRunEveryPeriod()
+    {
+        using var listener = new CounterListener();
+        int collections = GC.CollectionCount(GC.MaxGeneration);
+
+        await Task.Delay(3000);
+
+        Assert.True(GC.CollectionCount(GC.MaxGeneration) >= collections + 2);
+        Assert.Contains("process-memory", listener.Counters);
+        var log = await File.ReadAllTextAsync(Directory.GetFiles(Path.Combine(server.Folder, "logs"))[0]);
+        Assert.Contains("Process memory:", log);
+    }
+
+    private sealed class CounterListener : System.Diagnostics.Tracing.EventListener
+    {
+        public readonly System.Collections.Concurrent.ConcurrentBag<string> Counters = [];
+
+        protected override void OnEventSourceCreated(System.Diagnostics.Tracing.EventSource source)
+        {
+            if (source.Name == "Neutron.ResourceMonitor")
+            {
+                EnableEvents(source, System.Diagnostics.Tracing.EventLevel.Verbose, System.Diagnostics.Tracing.EventKeywords.All,
+                    new Dictionary<string, string?> { ["EventCounterIntervalSec"] = "0.5" });
+            }
+        }
+
+        protected override void OnEventWritten(System.Diagnostics.Tracing.EventWrittenEventArgs data)
+        {
+            if (data.EventName == "EventCounters" && data.Payload?[0] is IDictionary<string, object> counter)
+            {
+                Counters.Add((string)counter["Name"]);
+            }
+        }
+    }
+}
