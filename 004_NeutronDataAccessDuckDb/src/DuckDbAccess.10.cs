@@ -30,6 +30,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             SELECT Timestamp, Value
             FROM event_values
             WHERE SourceId = ?
+            AND Timestamp >= ?
+            AND Timestamp < ?
             AND MetricId = ?
             ORDER BY Timestamp DESC
             LIMIT ?
@@ -38,6 +40,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         // adding, removing or reordering a value shifts every later placeholder.
         duckDbCommand.CommandText = sql;
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.SourceId));
+        duckDbCommand.Parameters.Add(new DuckDBParameter(timeStart));
+        duckDbCommand.Parameters.Add(new DuckDBParameter(timeEnd));
         duckDbCommand.Parameters.Add(new DuckDBParameter(qry.MetricId));
         // The type is given explicitly because the value may be null, and the type cannot be
         // inferred from a null.
