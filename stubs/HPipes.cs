@@ -83,12 +83,14 @@ namespace H.Pipes
 
         public async Task StopAsync(CancellationToken cancellationToken = default)
         {
-            if (cancellation is null || listening is null)
+            // Taken at once, so a second StopAsync running at the same time (the host may stop twice) returns here.
+            var stopping = Interlocked.Exchange(ref cancellation, null);
+            if (stopping is null || listening is null)
             {
                 return;
             }
 
-            await cancellation.CancelAsync();
+            await stopping.CancelAsync();
             Task[] running;
             lock (readers)
             {
@@ -103,8 +105,7 @@ namespace H.Pipes
             {
             }
 
-            cancellation.Dispose();
-            cancellation = null;
+            stopping.Dispose();
             listening = null;
         }
 
