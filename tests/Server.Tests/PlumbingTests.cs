@@ -22,7 +22,7 @@ public class PlumbingTests(ServerFixture server)
     }
 
     [Fact]
-    public async Task LogsZipHoldsTheServersLogFile()
+    public async Task LogsZipHoldsTheServersLogFileOr404WithoutItsFolder()
     {
         await server.Client.GetStringAsync("/api/health");
 
@@ -31,6 +31,17 @@ public class PlumbingTests(ServerFixture server)
         var entry = Assert.Single(zip.Entries);
         using var reader = new StreamReader(entry.Open());
         Assert.Contains("Neutron.", await reader.ReadToEndAsync());
+
+        var logs = Path.Combine(server.Folder, "logs");
+        Directory.Move(logs, logs + "-away");
+        try
+        {
+            Assert.Equal(HttpStatusCode.NotFound, (await server.Client.GetAsync("/logs")).StatusCode);
+        }
+        finally
+        {
+            Directory.Move(logs + "-away", logs);
+        }
     }
 
     [Fact]
