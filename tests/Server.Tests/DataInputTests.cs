@@ -1,5 +1,3 @@
-using System.Buffers.Binary;
-using System.IO.Pipes;
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.WebSockets;
@@ -19,6 +17,8 @@ using Neutron.Query.Dto.v1;
 
 namespace Server.Tests;
 
+using static ServerFixture;
+
 [Collection("server")]
 public class DataInputTests(ServerFixture server)
 {
@@ -31,19 +31,6 @@ public class DataInputTests(ServerFixture server)
         src = new { id = sourceId },
         read = new Dictionary<string, object> { ["width"] = new { value, limits = new { warningHigh = 4, criticalHigh = 5 } } },
     };
-
-    // Polls up to 5 s (data is written on the ~100 ms ingestion tick) and returns the last answer.
-    private static async Task<T> Poll<T>(Func<Task<T>> get, Func<T, bool> done)
-    {
-        var until = DateTime.UtcNow.AddSeconds(5);
-        var value = await get();
-        while (!done(value) && DateTime.UtcNow < until)
-        {
-            await Task.Delay(100);
-            value = await get();
-        }
-        return value;
-    }
 
     private async Task<ObservationDto[]> Observations(string sourceId, int count = 1) => await Poll(async () =>
     {
@@ -194,22 +181,6 @@ public class DataInputTests(ServerFixture server)
         Timestamp = Timestamp.FromDateTime(DateTime.UtcNow),
         EventNotification = new EventNotification { Entries = { new EventEntry { Timestamp = Timestamp.FromDateTime(DateTime.UtcNow), Type = type, Message = message } } },
     };
-
-    // A local process writing to the pipe: each frame is a 4-byte little-endian length and the EdgeMessage bytes.
-    private static async Task SendToPipe(params EdgeMessage[] messages)
-    {
-        await using var pipe = new NamedPipeClientStream(".", "neutron-data-input-pipe", PipeDirection.Out);
-        await pipe.ConnectAsync(5000);
-        foreach (var message in messages)
-        {
-            var bytes = message.ToByteArray();
-            var frame = new byte[4 + bytes.Length];
-            BinaryPrimitives.WriteInt32LittleEndian(frame, bytes.Length);
-            bytes.CopyTo(frame, 4);
-            await pipe.WriteAsync(frame);
-        }
-        await pipe.FlushAsync();
-    }
 
     [Fact]
     public async Task ATriggerWrittenToThePipeBecomesAnObservation()

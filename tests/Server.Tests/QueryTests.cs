@@ -8,6 +8,8 @@ using Neutron.Query.Dto.v1;
 
 namespace Server.Tests;
 
+using static ServerFixture;
+
 [Collection("server")]
 public class QueryTests(ServerFixture server)
 {
@@ -36,16 +38,6 @@ public class QueryTests(ServerFixture server)
 
     private Task<HttpResponseMessage> QueryResponse(string src, DateTime start, DateTime end, params SelectedMetricOptionsDto[] metrics) =>
         server.Post("/analytics/v1/queries", new QueryOptionsDto { SourceIds = [src], Metrics = metrics, TimeStart = start, TimeEnd = end });
-
-    /// <summary>Reads until done (data is written on the ingestion tick, ~100 ms), for 5 s at most.</summary>
-    private static async Task<T> Poll<T>(Func<Task<T>> read, Func<T, bool> done)
-    {
-        var until = DateTime.UtcNow.AddSeconds(5);
-        T value;
-        while (!done(value = await read()) && DateTime.UtcNow < until)
-            await Task.Delay(100);
-        return value;
-    }
 
     /// <summary>Queries until each series has the wanted number of points.</summary>
     private Task<ITimeSeriesDto[]> Query(string src, DateTime start, DateTime end, int[] counts, params SelectedMetricOptionsDto[] metrics) =>

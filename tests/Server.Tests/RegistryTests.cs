@@ -1,5 +1,3 @@
-using System.Buffers.Binary;
-using System.IO.Pipes;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json.Nodes;
@@ -12,6 +10,8 @@ using Neutron.DataAccess;
 using Neutron.Registry.Dto.v1;
 
 namespace Server.Tests;
+
+using static ServerFixture;
 
 [Collection("server")]
 public class RegistryTests(ServerFixture server)
@@ -36,22 +36,6 @@ public class RegistryTests(ServerFixture server)
         };
         model.Children.AddRange(children.Select(child => new EdgeModel { Identity = new DeviceIdentity { UniqueId = child, Type = "lens" } }));
         return model;
-    }
-
-    /// <summary>Writes each message to the data input pipe as a 4-byte little-endian length and its protobuf bytes.</summary>
-    private static async Task SendOverPipe(params EdgeMessage[] messages)
-    {
-        await using var pipe = new NamedPipeClientStream(".", "neutron-data-input-pipe", PipeDirection.InOut, PipeOptions.Asynchronous);
-        await pipe.ConnectAsync(5000);
-        foreach (var message in messages)
-        {
-            var body = message.ToByteArray();
-            var frame = new byte[4 + body.Length];
-            BinaryPrimitives.WriteInt32LittleEndian(frame, body.Length);
-            body.CopyTo(frame, 4);
-            await pipe.WriteAsync(frame);
-        }
-        await pipe.FlushAsync();
     }
 
     private static EdgeMessage Recipe(EdgeModel model) => new() { SourceId = model.Identity.UniqueId, Timestamp = Timestamp.FromDateTime(DateTime.UtcNow), EdgeModel = model };
@@ -120,7 +104,7 @@ public class RegistryTests(ServerFixture server)
     public async Task PipeRecipeShowsDeviceChildAndHealthMetricsAndALaterRecipeDropsTheChild()
     {
         string device = NewId(), lens = NewId();
-        await SendOverPipe(Recipe(Device(device, lens)));
+        await SendToPipe(Recipe(Device(device, lens)));
 
         var node = await PollSource(device, n => n.Children.Any());
         Assert.Equal(lens, Assert.Single(node!.Children).Id);
@@ -129,7 +113,7 @@ public class RegistryTests(ServerFixture server)
         Assert.Equal(4, node.Metrics.Count());
 
         var cpuOnly = new Heartbeat { Status = new DeviceStatus { ResourceUtilization = new DeviceResourceUtilization { Cpu = new CpuInfo { PercentUsed = 12 } } } };
-        await SendOverPipe(Recipe(Device(device)), new EdgeMessage { SourceId = device, Timestamp = Timestamp.FromDateTime(DateTime.UtcNow), Heartbeat = cpuOnly });
+        await SendToPipe(Recipe(Device(device)), new EdgeMessage { SourceId = device, Timestamp = Timestamp.FromDateTime(DateTime.UtcNow), Heartbeat = cpuOnly });
 
         node = await PollSource(device, n => !n.Children.Any() && n.Metrics.Count() == 1);
         Assert.Equal(["edge/cpuLoad"], node!.Metrics.Select(m => m.Id));
@@ -146,7 +130,7 @@ public class RegistryTests(ServerFixture server)
     public async Task DeviceDashboardAndMonitorsAreKeptAcrossARestart()
     {
         string device = NewId(), lens = NewId(), consumer = NewId();
-        await SendOverPipe(Recipe(Device(device, lens)));
+        await SendToPipe(Recipe(Device(device, lens)));
         Assert.NotNull(await PollSource(device, n => n.Children.Any()));
 
         var properties = JsonNode.Parse("""{"layout":{"columns":3,"dense":true},"tags":["a",1,2.5,null],"title":"Line 1"}""");
