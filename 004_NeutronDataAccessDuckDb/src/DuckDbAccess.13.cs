@@ -2,6 +2,7 @@ using DuckDB.NET.Data;
 using Microsoft.Extensions.Hosting;
 using Neutron.Models.Events;
 using Neutron.Models.Observations;
+using System.Collections.Concurrent;
 using System.Text.Json;
 
 namespace Neutron.DataAccess.DuckDb;
@@ -65,40 +66,31 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     /// Writes up to observationCount queued observations, whole as JSON, in one transaction, and
     /// asks for a checkpoint.
     /// </summary>
-    private async Task WriteObservationsAsync(int observationCount, PooledDuckDbConnection conn, CancellationToken stoppingToken)
-    {
-        await using var transaction = await conn.BeginTransactionAsync();
-        await using var command = conn.CreateCommand();
-        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ('observation', $1, $2, $3, $4);";
-        for (var index = 0; index < observationCount && observationQueue.TryDequeue(out var observation); index++)
-        {
-            command.Parameters.Clear();
-            command.Parameters.Add(new DuckDBParameter(observation.Id));
-            command.Parameters.Add(new DuckDBParameter(observation.SourceInfo.Id));
-            command.Parameters.Add(new DuckDBParameter(observation.Timestamp.ToUniversalTime()));
-            command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(observation, JsonOptions)));
-            await command.ExecuteNonQueryAsync(stoppingToken);
-        }
-        await transaction.CommitAsync(stoppingToken);
-        Interlocked.Exchange(ref pendingCount, 1);
-    }
+    private Task WriteObservationsAsync(int observationCount, PooledDuckDbConnection conn, CancellationToken stoppingToken) =>
+        WriteRecordsAsync("observation", observationQueue, observationCount, o => (o.Id, o.SourceInfo.Id, o.Timestamp), conn, stoppingToken);
 
     /// <summary>
     /// Writes up to eventCount queued events, whole as JSON, in one transaction, and asks for a
     /// checkpoint.
     /// </summary>
-    private async Task WriteEventsAsync(int eventCount, PooledDuckDbConnection conn, CancellationToken stoppingToken)
+    private Task WriteEventsAsync(int eventCount, PooledDuckDbConnection conn, CancellationToken stoppingToken) =>
+        WriteRecordsAsync("event", eventQueue, eventCount, e => (e.Id, e.SourceInfo.Id, e.Timestamp), conn, stoppingToken);
+
+    private async Task WriteRecordsAsync<T>(string kind, ConcurrentQueue<T> queue, int count,
+        Func<T, (Guid Id, string SourceId, DateTime Timestamp)> key, PooledDuckDbConnection conn, CancellationToken stoppingToken)
     {
         await using var transaction = await conn.BeginTransactionAsync();
         await using var command = conn.CreateCommand();
-        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ('event', $1, $2, $3, $4);";
-        for (var index = 0; index < eventCount && eventQueue.TryDequeue(out var inputValue); index++)
+        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ($1, $2, $3, $4, $5);";
+        for (var index = 0; index < count && queue.TryDequeue(out var record); index++)
         {
+            var (id, sourceId, timestamp) = key(record);
             command.Parameters.Clear();
-            command.Parameters.Add(new DuckDBParameter(inputValue.Id));
-            command.Parameters.Add(new DuckDBParameter(inputValue.SourceInfo.Id));
-            command.Parameters.Add(new DuckDBParameter(inputValue.Timestamp.ToUniversalTime()));
-            command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(inputValue, JsonOptions)));
+            command.Parameters.Add(new DuckDBParameter(kind));
+            command.Parameters.Add(new DuckDBParameter(id));
+            command.Parameters.Add(new DuckDBParameter(sourceId));
+            command.Parameters.Add(new DuckDBParameter(timestamp.ToUniversalTime()));
+            command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(record, JsonOptions)));
             await command.ExecuteNonQueryAsync(stoppingToken);
         }
         await transaction.CommitAsync(stoppingToken);
