@@ -50,8 +50,8 @@ public sealed class ResourceEventSource : EventSource
 
     private ResourceEventSource()
     {
-        _memory = new EventCounter("process-memory", this);
-        _virtualMemory = new EventCounter("virtual-memory", this);
+        _memory = new EventCounter("process-memory", this) { DisplayName = "Process memory", DisplayUnits = "B" };
+        _virtualMemory = new EventCounter("virtual-memory", this) { DisplayName = "Virtual memory", DisplayUnits = "B" };
     }
 
     public void Publish(long memory, long virtualMemory)
