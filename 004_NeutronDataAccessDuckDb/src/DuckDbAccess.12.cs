@@ -21,7 +21,25 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     /// <summary>
     /// Reads the stored observations for each of the given queries.
     /// </summary>
-    public async Task<IEnumerable<ObservationsQueryResult>> QueryObservationsAsync(IEnumerable<ObservationsQueryOptions> queries)
+    public Task<IEnumerable<ObservationsQueryResult>> QueryObservationsAsync(IEnumerable<ObservationsQueryOptions> queries) =>
+        QueryObservations(queries, Resources.Strings.Get(16662));
+
+    /// <summary>
+    /// Reads, for each query, the source's observations in its window, oldest first, limited by
+    /// FetchLimit and filtered to its metric ids as <see cref="FilterMetrics"/> does.
+    /// </summary>
+    public Task<IEnumerable<ObservationsQueryResult>> QueryObservations(IEnumerable<ObservationsQueryOptions> queries) =>
+        QueryObservations(queries, """
+                                   SELECT data FROM observations
+                                   WHERE source_id = $1 AND timestamp >= $2 AND timestamp <= $3
+                                   ORDER BY timestamp
+                                   LIMIT $4
+                                   """);
+
+    /// <summary>
+    /// Runs the given SQL for each query, with its source, window and fetch limit as parameters.
+    /// </summary>
+    private async Task<IEnumerable<ObservationsQueryResult>> QueryObservations(IEnumerable<ObservationsQueryOptions> queries, string sql)
     {
         // One pooled connection serves every query in the batch and is returned when the method
         // ends.
@@ -35,7 +53,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             int? fetchLimit = options.FetchLimit == 0 ? null : options.FetchLimit;
 
             await using var command = connection.CreateCommand();
-            command.CommandText = Resources.Strings.Get(16662);
+            command.CommandText = sql;
             command.Parameters.Add(new DuckDBParameter(options.SourceId));
             // Local times are converted to UTC so the window compares against stored values on one
             // clock; Utc and Unspecified kinds pass through as given.
@@ -62,44 +80,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             }
 
             // Each query yields exactly one result, in input order, even when no rows match.
-            results.Add(new ObservationsQueryResult { Options = options, Series = observations });
-        }
-
-        return results;
-    }
-
-    /// <summary>
-    /// Reads, for each query, the source's observations in its window, oldest first, limited by
-    /// FetchLimit and filtered to its metric ids as <see cref="FilterMetrics"/> does.
-    /// </summary>
-    public async Task<IEnumerable<ObservationsQueryResult>> QueryObservations(IEnumerable<ObservationsQueryOptions> queries)
-    {
-        await using var connection = await connectionPool.GetConnectionAsync();
-        var results = new List<ObservationsQueryResult>();
-
-        foreach (var options in queries)
-        {
-            int? fetchLimit = options.FetchLimit == 0 ? null : options.FetchLimit;
-
-            await using var command = connection.CreateCommand();
-            command.CommandText = """
-                                  SELECT data FROM observations
-                                  WHERE source_id = $1 AND timestamp >= $2 AND timestamp <= $3
-                                  ORDER BY timestamp
-                                  LIMIT $4
-                                  """;
-            command.Parameters.Add(new DuckDBParameter(options.SourceId));
-            command.Parameters.Add(new DuckDBParameter(
-                options.TimeStart.Kind == DateTimeKind.Local ? options.TimeStart.ToUniversalTime() : options.TimeStart));
-            command.Parameters.Add(new DuckDBParameter(
-                options.TimeEnd.Kind == DateTimeKind.Local ? options.TimeEnd.ToUniversalTime() : options.TimeEnd));
-            command.Parameters.Add(new DuckDBParameter(DbType.Int32, fetchLimit));
-
-            await using var reader = await command.ExecuteReaderAsync();
-            var observations = new List<Observation>();
-            while (await reader.ReadAsync())
-                observations.Add(FilterMetrics(JsonSerializer.Deserialize<Observation>(reader.GetString(0), JsonOptions)!, options.MetricIds));
-
             results.Add(new ObservationsQueryResult { Options = options, Series = observations });
         }
 
