@@ -29,9 +29,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         {
             connection = await this.connectionPool.GetConnectionAsync();
             cmd = connection.CreateCommand();
-            // The connection goes back to the pool before the command runs, yet both are still
-            // disposed in the finally block.
-            await ReleaseConnectionAsync(connection);
             cmd.CommandText = Resources.Strings.TXlCpBW7ik(17662);
             cmd.Parameters.Add(new DuckDBParameter(DbType.Int64, limitMiB ?? 0L));
             // The second positional parameter is always 0.
@@ -59,7 +56,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         {
             connection = await this.connectionPool.GetConnectionAsync();
             cmd = connection.CreateCommand();
-            await ReleaseConnectionAsync(connection);
             cmd.CommandText = Resources.Strings.TXlCpBW7ik(17792);
             // When no period is given, the service's configured raw retention days are used
             // instead.
@@ -77,9 +73,4 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 await connection.DisposeAsync();
         }
     }
-
-    /// <summary>
-    /// Hands the connection back to the pool; disposing it again later does nothing.
-    /// </summary>
-    private static ValueTask ReleaseConnectionAsync(PooledDuckDbConnection connection) => connection.DisposeAsync();
 }

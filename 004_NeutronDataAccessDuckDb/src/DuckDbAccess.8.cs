@@ -29,7 +29,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 
         await using var command = readerConnection.CreateCommand();
         command.CommandText = @"SELECT default_ms_retention, default_hr_retention FROM neutron_global_retention LIMIT 1";
-        var reader = await command.ExecuteReaderAsync();
+        await using var reader = await command.ExecuteReaderAsync();
         if (!reader.HasRows)
             return new RetentionPeriod(rawRetentionDays, aggregateRetentionDays, aggregateRetentionDays);
 

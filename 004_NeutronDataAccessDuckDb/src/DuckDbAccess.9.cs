@@ -38,8 +38,11 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 }
                 else
                 {
+                    // A raw row is one reading in the aggregate's columns: it counts once and is its
+                    // own mean, minimum, maximum, sum and last value.
                     cmd.CommandText = """
-                                      SELECT timestamp, value FROM measurements
+                                      SELECT timestamp, 1::BIGINT, value, value, value, value, value, timestamp, NULL, NULL, NULL
+                                      FROM measurements
                                       WHERE source_id = $1 AND metric_id = $2 AND timestamp >= $3 AND timestamp <= $4
                                       ORDER BY timestamp
                                       """;

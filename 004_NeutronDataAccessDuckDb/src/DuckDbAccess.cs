@@ -143,7 +143,7 @@ namespace Neutron.DataAccess.DuckDb
 						pollutant_id UTINYINT,
 						source_id USMALLINT,
 						observation_id UUID,
-						time TIME_NS,
+						time TIMESTAMP_NS,
 						value REAL,
 						PRIMARY KEY (source_id, time, observation_id)
 					);";
@@ -153,7 +153,7 @@ namespace Neutron.DataAccess.DuckDb
 					CREATE TABLE IF NOT EXISTS events_raw (
 						event_id USMALLINT,
 						source_id USMALLINT,
-						time TIME_NS,
+						time TIMESTAMP_NS,
 						value UBIGINT,
 						PRIMARY KEY (source_id, time, event_id)
 					);";

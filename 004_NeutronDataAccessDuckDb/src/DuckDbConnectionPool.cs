@@ -79,8 +79,17 @@ public class DuckDbConnectionPool : IDisposable, IAsyncDisposable
         // the open action runs once per physical connection.
         if (conn.State == System.Data.ConnectionState.Closed)
         {
-            conn.Open();
-            _openAction?.Invoke(pooled);
+            try
+            {
+                conn.Open();
+                _openAction?.Invoke(pooled);
+            }
+            catch
+            {
+                // A failed open hands the slot and the connection back.
+                pooled.Dispose();
+                throw;
+            }
         }
 
         return pooled;
@@ -97,10 +106,17 @@ public class DuckDbConnectionPool : IDisposable, IAsyncDisposable
         var pooled = new PooledDuckDbConnection(conn, this);
         if (conn.State == System.Data.ConnectionState.Closed)
         {
-            // If opening throws or is cancelled, the semaphore slot and connection are not given
-            // back.
-            await conn.OpenAsync(stoppingToken);
-            _openAction?.Invoke(pooled);
+            // If opening throws or is cancelled, the semaphore slot and connection are given back.
+            try
+            {
+                await conn.OpenAsync(stoppingToken);
+                _openAction?.Invoke(pooled);
+            }
+            catch
+            {
+                await pooled.DisposeAsync();
+                throw;
+            }
         }
         return pooled;
     }

@@ -1,3 +1,4 @@
+using DuckDB.NET.Data;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
 using Neutron.DataAccess;
@@ -114,6 +115,27 @@ public sealed class StorageTests : IDisposable
         Assert.Equal(0, await Events(db));
         var query = new ObservationsQueryOptions { SourceId = "cam", TimeStart = DateTime.UtcNow.AddHours(-1), TimeEnd = DateTime.UtcNow.AddHours(1) };
         Assert.Empty((await db.QueryObservations([query])).Single().Series);
+    }
+
+    [Fact]
+    public async Task UnifiedRetrievalGivesEachRawMeasurementAsOneReading()
+    {
+        using var db = Open(o => o.ForceSync = true);
+        await db.Record([Observation()]);
+
+        var series = (await db.UnifiedMetricRetrievalAsync(DateTime.UtcNow.AddHours(-1), DateTime.UtcNow.AddHours(1),
+            [new QueryMetricOptions("cam", "len", MetricType.Measurement, "raw")])).Single();
+
+        var value = ((MeasurementAggregateTimeSeries)series).Data.Single().Value;
+        Assert.Equal((1L, 1.5, 1.5), (value.Count, value.Mean, value.Max));
+    }
+
+    [Fact]
+    public async Task AConnectionThatFailsToOpenIsGivenBackToThePool()
+    {
+        var pool = new DuckDbConnectionPool($"Data Source={Path.Combine(_folder, "missing", "neutron.duckdb")}", 1);
+        Assert.ThrowsAny<DuckDBException>(() => pool.GetConnection());
+        await Assert.ThrowsAnyAsync<DuckDBException>(() => pool.GetConnectionAsync(new CancellationTokenSource(2000).Token));
     }
 
     public void Dispose() => Directory.Delete(_folder, true);
