@@ -30,7 +30,8 @@ public class SatelliteDashboardStorage : DashboardStorage
     /// <inheritdoc />
     public override Task ClearDashboards()
     {
-        if (_backupRoot == null)
+        // Without a backup folder, or before any backup made it, there is nothing to remove.
+        if (_backupRoot == null || !Directory.Exists(_backupRoot))
         {
             return base.ClearDashboards();
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Security.Principal;
 using System.Threading;
+using System.Threading.Tasks;
 using Neutron.Utils;
 using PipeMethodCalls;
 using PipeMethodCalls.NetJson;
@@ -22,7 +23,7 @@ public class MonitorNotificationPipeService : INotificationPipeService
 
 	public async void Start(CancellationToken stoppingToken)
 	{
-		WaitForConnection(stoppingToken);
+		await WaitForConnection(stoppingToken);
 
 		try
 		{
@@ -35,7 +36,7 @@ public class MonitorNotificationPipeService : INotificationPipeService
 
 				_rxMessages = SetupPipe();
 
-				WaitForConnection(stoppingToken);
+				await WaitForConnection(stoppingToken);
 			}
 		}
 		catch (OperationCanceledException ex)
@@ -57,10 +58,19 @@ public class MonitorNotificationPipeService : INotificationPipeService
 
 	public async void NotifyNewMonitorDeployment()
 	{
-		if (_rxMessages.State == PipeState.Connected)
+		// The pipe is read once, as Start may replace it meanwhile; a client that drops mid-call is logged.
+		var rxMessages = _rxMessages;
+		if (rxMessages.State == PipeState.Connected)
 		{
-			await _rxMessages.InvokeAsync(h => h.OnNewMonitorDeploymentHandler(), CancellationToken.None);
-			_logger.LogDebug("New monitor discovery notification forwarded successfully.");
+			try
+			{
+				await rxMessages.InvokeAsync(h => h.OnNewMonitorDeploymentHandler(), CancellationToken.None);
+				_logger.LogDebug("New monitor discovery notification forwarded successfully.");
+			}
+			catch (Exception ex)
+			{
+				_logger.LogError(ex, "Error while forwarding monitor deployment notification.");
+			}
 		}
 		else
 		{
@@ -68,7 +78,7 @@ public class MonitorNotificationPipeService : INotificationPipeService
 		}
 	}
 
-	private async void WaitForConnection(CancellationToken stoppingToken)
+	private async Task WaitForConnection(CancellationToken stoppingToken)
 	{
 		_logger.LogDebug("Waiting for Hmi client connection...");
 		try

@@ -166,7 +166,9 @@ public class QueryController : Controller
                             {
                                 using (var httpClient = new HttpClient(handler))
                                 {
-                                    HttpResponseMessage response = await httpClient.GetAsync(uri);
+                                    // HttpClient speaks http alone, so an http+psql address is
+                                    // fetched as http from the same host, port and path.
+                                    HttpResponseMessage response = await httpClient.GetAsync(new UriBuilder(uri) { Scheme = "http" }.Uri);
                                     string? contentType = response.Content.Headers.ContentType?.MediaType;
 
                                     // A failing upstream status is passed through unchanged. For

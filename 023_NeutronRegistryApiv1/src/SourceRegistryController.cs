@@ -41,9 +41,16 @@ public class SourceRegistryController : Controller
     public ActionResult<SourceNodeDto> GetSourceInfo(string id)
     {
         // The DTO for a single source also carries its full subtree, since ToDto recurses into
-        // Children.
-        IShadowDeviceInfo sourceInfo = _service.GetInfo(id);
-        return Ok(sourceInfo.ToDto(_dataResolutions));
+        // Children. An unknown id throws KeyNotFoundException, which answers NotFound.
+        try
+        {
+            IShadowDeviceInfo sourceInfo = _service.GetInfo(id);
+            return Ok(sourceInfo.ToDto(_dataResolutions));
+        }
+        catch (KeyNotFoundException ex)
+        {
+            return NotFound(ex.Message);
+        }
     }
 
     [HttpDelete("sources/{id}")]

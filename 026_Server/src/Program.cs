@@ -148,12 +148,13 @@ internal class Program {
 			app.Logger.LogError(e, "Failed to log application information");
 		}
 
-		// Blocks until shutdown. A failure is printed and logged, then Main returns normally.
+		// Blocks until shutdown. A failure is printed and logged, and the process exits with code 1.
 		try {
 			app.Run();
 		} catch (Exception e) {
 			Console.WriteLine($"Fatal error: {e}");
 			app.Logger.LogCritical(e, "Application terminated unexpectedly: {Message}", e.Message);
+			Environment.ExitCode = 1;
 		}
 	}
 }

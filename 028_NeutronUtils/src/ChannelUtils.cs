@@ -30,10 +30,9 @@ public static class ChannelUtils
         ArgumentOutOfRangeException.ThrowIfLessThan(batchSize, 1, nameof(batchSize));
         ArgumentOutOfRangeException.ThrowIfLessThan(timeout, TimeSpan.Zero, nameof(timeout));
 
-        // The linked source cancels when either the caller cancels or the timeout fires, so the
-        // timeout starts before the first item arrives.
+        // The linked source cancels when either the caller cancels or the timeout fires; the
+        // timeout starts when the first item arrives.
         using var localToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-        localToken.CancelAfter(timeout);
 
         var list = new List<T>();
         while (true)
@@ -45,6 +44,10 @@ public static class ChannelUtils
             {
                 var sample = await channelReader.ReadAsync(token).ConfigureAwait(false);
                 list.Add(sample);
+                if (list.Count == 1)
+                {
+                    localToken.CancelAfter(timeout);
+                }
                 if (list.Count >= batchSize)
                 {
                     break;

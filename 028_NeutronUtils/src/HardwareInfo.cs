@@ -169,9 +169,9 @@ public abstract class HardwareInfo
     }
 
     /// <summary>
-    /// Each octet must have two or three digits; the pattern does not bound values to 255.
+    /// Each octet must have one to three digits; the pattern does not bound values to 255.
     /// </summary>
-    private static readonly Regex ipFormat = new Regex(@"^(\d{2,3}\.){3}(\d{2,3})$");
+    private static readonly Regex ipFormat = new Regex(@"^(\d{1,3}\.){3}(\d{1,3})$");
 
     /// <summary>
     /// Changing this value changes every identifier produced by GetId.
@@ -230,10 +230,7 @@ public abstract class HardwareInfo
         foreach (var os in searcher.Get())
         {
             logger.LogInformation("Operating System: {0} {1} {2}",
-                os["Caption"], os["Version"], ToGb(Convert.ToUInt64(os["SerialNumber"])));
+                os["Caption"], os["Version"], os["SerialNumber"]);
         }
-
-        // 1073741824 is 1024 cubed, so this divides by one GiB.
-        static ulong ToGb(ulong toGb) => toGb / 1073741824;
     }
 }

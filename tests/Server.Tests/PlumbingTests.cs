@@ -50,6 +50,9 @@ public class PlumbingTests(ServerFixture server)
         Assert.Contains("swagger-ui", await server.Client.GetStringAsync("/api-docs/index.html"));
         Assert.Contains("/registry/v1/sources", await server.Client.GetStringAsync("/swagger/v1.0.0/swagger.json"));
         Assert.Equal(HttpStatusCode.OK, (await server.Client.GetAsync("/api/swagger/README.txt")).StatusCode);
+
+        var proxied = new HttpRequestMessage(HttpMethod.Get, "/swagger/v1.0.0/swagger.json") { Headers = { { "X-Forwarded-Proto", "https" }, { "X-Forwarded-Host", "neutron.example" } } };
+        Assert.Contains("\"https://neutron.example\"", await (await server.Client.SendAsync(proxied)).Content.ReadAsStringAsync());
     }
 }
 

@@ -185,6 +185,10 @@ public class QueryTests(ServerFixture server)
         Assert.Equal("image/png", response.Content.Headers.ContentType!.MediaType);
         Assert.Equal(png, await response.Content.ReadAsByteArrayAsync());
         Assert.Equal(HttpStatusCode.NotFound, (await server.Client.GetAsync(url + t.AddSeconds(1).ToString("O"))).StatusCode);
+
+        await Post(Obs(src, t.AddSeconds(2), img: images.Urls.First().Replace("http:", "http+psql:") + "/a.png"));
+        var psql = await Poll(() => server.Client.GetAsync(url + t.AddSeconds(2).ToString("O")), r => r.StatusCode != HttpStatusCode.NotFound);
+        Assert.Equal(png, await psql.Content.ReadAsByteArrayAsync());
     }
 
     [Fact]

@@ -78,7 +78,7 @@ public class RegistryTests(ServerFixture server)
 
         var one = await server.Get<SourceNodeDto>($"/registry/v1/sources/{b}");
         Assert.Equal((b, 3), (one.Id, one.Metrics.Count()));
-        Assert.False((await server.Client.GetAsync($"/registry/v1/sources/{NewId()}")).IsSuccessStatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await server.Client.GetAsync($"/registry/v1/sources/{NewId()}")).StatusCode);
     }
 
     [Fact]
@@ -172,5 +172,7 @@ public class RegistryTests(ServerFixture server)
         Assert.False(Directory.Exists(oldBackup.FullName));
         Assert.True(Directory.Exists(other.FullName));
         Assert.Empty(await server.Get<JsonArray>($"/dashboard-store/v1/dashboards?consumerId={consumer}"));
+        backups.Delete(true);
+        Assert.Equal(HttpStatusCode.OK, (await server.Client.DeleteAsync("/dashboard-store/v1/dashboards")).StatusCode);
     }
 }

@@ -12,7 +12,7 @@ public class RegistryService : BackgroundService
     private readonly IShadowRegistry _registry;
     private readonly ILiteDatabase _database;
     private readonly TimeSpan _modelStorePeriod = TimeSpan.FromMinutes(1);
-    private bool _newModel;
+    private volatile bool _newModel;
     private readonly ILiteCollection<EdgeModelData> _modelData;
 
     public RegistryService(IShadowRegistry registry, ILiteDatabase database)
@@ -43,7 +43,7 @@ public class RegistryService : BackgroundService
     // Each minute, update the device registry
     protected override async Task ExecuteAsync(CancellationToken stoppingToken)
     {
-        PeriodicTimer timer = new(_modelStorePeriod);
+        using PeriodicTimer timer = new(_modelStorePeriod);
         // The first save happens one period after start, and cancellation ends the loop by
         // throwing from the wait.
         while (await timer.WaitForNextTickAsync(stoppingToken))

@@ -44,6 +44,7 @@ public class ShadowDeviceInfo : IShadowDeviceInfo
         Children = children;
         LastHeartbeatTime = state.LastHeartbeatTime;
         LastUpdateTime = state.LastModelUpdate;
+        LastModelUpdateTime = state.LastModelUpdate;
         Model = state.Model;
         LastHeartbeat = state.LastHeartbeat;
     }

@@ -47,7 +47,7 @@ public class LogsController(IOptions<FileExporterOptions> options, ILogger<LogsC
         foreach (var file in files)
         {
             var shortedFileName = Path.GetFileName(file);
-            var tempFilePath = Path.Combine(Path.GetTempPath(), shortedFileName);
+            var tempFilePath = Path.GetTempFileName();
 
             try
             {
@@ -68,8 +68,7 @@ public class LogsController(IOptions<FileExporterOptions> options, ILogger<LogsC
             }
             finally
             {
-                // The temp copy shares the source file name and is overwritten per file, so it is
-                // removed even when zipping fails.
+                // Each file gets a temp copy of its own, removed even when zipping fails.
                 if (System.IO.File.Exists(tempFilePath))
                 {
                     System.IO.File.Delete(tempFilePath);

@@ -141,10 +141,9 @@ public static class OpenApi
                 // Otherwise the document keeps the server list it was generated with.
                 if (httpRequest.Headers.ContainsKey("X-Forwarded-Proto") && httpRequest.Headers.ContainsKey("X-Forwarded-Host"))
                 {
-                    var scheme = httpRequest.Scheme;
-                    var forwardedHost = httpRequest.Headers["X-Forwarded-Proto"];
-                    var forwardedProto = httpRequest.Headers["X-Forwarded-Host"];
-                    var serverUrl = $"{scheme}://{forwardedHost}{forwardedProto}";
+                    var forwardedHost = httpRequest.Headers["X-Forwarded-Host"];
+                    var forwardedProto = httpRequest.Headers["X-Forwarded-Proto"];
+                    var serverUrl = $"{forwardedProto}://{forwardedHost}";
                     swaggerDoc.Servers = new List<OpenApiServer> { new OpenApiServer { Url = serverUrl } };
                 }
             });
