@@ -89,7 +89,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             command.Parameters.Add(new DuckDBParameter(kind));
             command.Parameters.Add(new DuckDBParameter(id));
             command.Parameters.Add(new DuckDBParameter(sourceId));
-            command.Parameters.Add(new DuckDBParameter(timestamp.ToUniversalTime()));
+            // A timestamp without a kind is already UTC; a local one is converted.
+            command.Parameters.Add(new DuckDBParameter(timestamp.Kind == DateTimeKind.Unspecified ? timestamp : timestamp.ToUniversalTime()));
             command.Parameters.Add(new DuckDBParameter(JsonSerializer.Serialize(record, JsonOptions)));
             await command.ExecuteNonQueryAsync(stoppingToken);
         }

@@ -50,8 +50,7 @@ public class ConnectionManager(
             throw new DuplicateClientException(uri);
         }
 
-        // Any scheme other than ws, wss, http or https falls through without a client being
-        // created or an error being raised.
+        // Any scheme other than ws, wss, http or https is refused.
         switch (uri.Scheme)
         {
             case "ws":
@@ -84,6 +83,8 @@ public class ConnectionManager(
 
                 _connectionClients.TryAdd(uri, serverSentEvent);
                 break;
+            default:
+                throw new NotSupportedException($"Unsupported scheme: {uri.Scheme}");
         }
     }
 

@@ -19,9 +19,9 @@ public record EventInputDto(Guid Id, DateTime Timestamp, SourceInfoDto SourceInf
     public Guid Id { get; init; } = Id;
 
     /// <summary>
-    /// The date and time of the event (in UTC)
+    /// The date and time of the event (in UTC); a time without a kind is taken as UTC
     /// </summary>
-    public DateTime Timestamp { get; init; } = Timestamp.ToUniversalTime();
+    public DateTime Timestamp { get; init; } = Timestamp.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(Timestamp, DateTimeKind.Utc) : Timestamp.ToUniversalTime();
 
     /// <summary>
     /// The sensor object linked to the source system

@@ -42,14 +42,8 @@ namespace Neutron.DataInput.Pipes
 
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
             {
-                // Explicitly set permissive ACL rule for Windows
-                var securityRule = new PipeAccessRule(
-                    new System.Security.Principal.SecurityIdentifier(System.Security.Principal.WellKnownSidType.WorldSid, null),
-                    PipeAccessRights.ReadWrite,
-                    System.Security.AccessControl.AccessControlType.Allow
-                );
+                // Only the account the server runs under may read and write the pipe on Windows
                 var pipeSecurity = new PipeSecurity();
-                pipeSecurity.AddAccessRule(securityRule);
                 pipeSecurity.AddAccessRule(new PipeAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, PipeAccessRights.ReadWrite, System.Security.AccessControl.AccessControlType.Allow)); // Explicitly allow current user
                 _server.SetPipeSecurity(pipeSecurity);
             }
@@ -70,7 +64,7 @@ namespace Neutron.DataInput.Pipes
             else
             {
                 _logger.LogTrace("Received Data Input {messageTypeName} for Source [{sourceId}] and Timestamp [{timestamp}]",
-                    message.SourceId, message.MessageContentCase.ToString(), message.Timestamp);
+                    message.MessageContentCase.ToString(), message.SourceId, message.Timestamp);
             }
 
             _dataInputV2.Process(message);

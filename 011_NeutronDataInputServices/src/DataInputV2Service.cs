@@ -33,23 +33,26 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
     }
 
     /// <summary>
-    /// Dispatches on the oneof case, so exactly one branch runs per message.
+    /// Dispatches on the oneof case, so exactly one branch runs per message. Events and telemetry
+    /// are processed before it returns, so their failures reach the caller.
     /// </summary>
     public void Process(EdgeMessage message)
     {
         switch (message.MessageContentCase)
         {
             case EdgeMessage.MessageContentOneofCase.EventNotification:
-                dataInputV1Service.Process(ConversionUtils.ToEventInputValue(message.SourceId, message.EventNotification));
+                dataInputV1Service.Process(ConversionUtils.ToEventInputValue(message.SourceId, message.EventNotification)).GetAwaiter().GetResult();
                 break;
 
             case EdgeMessage.MessageContentOneofCase.Trigger:
                 var observation = message.Trigger.ToObservation(message.SourceId);
-                // Task.Run keeps the processing going even though the caller does not await it.
+                // Task.Run keeps the processing going even though the caller does not await it, so a
+                // failure is logged here.
                 Task.Run(async () =>
                 {
                     await dataInputV1Service.Process(new[] { observation }, isInternal: true);
-                });
+                }).ContinueWith(task => logger.LogError(task.Exception, "Failed to process trigger of {sourceId}", message.SourceId),
+                    TaskContinuationOptions.OnlyOnFaulted);
                 break;
 
             case EdgeMessage.MessageContentOneofCase.Heartbeat:
@@ -112,8 +115,9 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
         if (resourceUtilization.Disks is not null && resourceUtilization.Disks.Count > 0)
         {
             // Add overall disk usage
-            var totalUsed = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.UsedMb : disk.UsedGb);
-            var totalCapacity = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.TotalMb : disk.TotalGb);
+            // Disks reported in GB are counted in MB (1 GB = 1024 MB), so both units add up.
+            var totalUsed = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.UsedMb : disk.UsedGb * 1024);
+            var totalCapacity = resourceUtilization.Disks.Sum(disk => disk.IsValidMb ? disk.TotalMb : disk.TotalGb * 1024);
             // The percentage is taken over the summed totals of all disks, not averaged per disk;
             // for example, 30 of 100 plus 10 of 100 gives 20.0.
             var diskUsedPercent = ((double)totalUsed / (double)totalCapacity) * 100;
@@ -141,6 +145,6 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
             JobId: null,
             Errors: null,
             Measurements: obs);
-        dataInputV1Service.Process(new[] { obj }, isInternal: true);
+        dataInputV1Service.Process(new[] { obj }, isInternal: true).GetAwaiter().GetResult();
     }
 }

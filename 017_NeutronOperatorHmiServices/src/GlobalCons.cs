@@ -13,7 +13,7 @@ public static class GlobalCons
 		public const string NOTIFICATIONPIPE = MonitorNotificationPipeInfo.Name;
 
 		/// <summary>
-		/// The account given access to the pipe beside everyone (Windows only): the one the server runs under.
+		/// The account given access to the pipe (Windows only): the one the server runs under.
 		/// </summary>
 		public static readonly string TESTUSER = Environment.UserName;
 	}

@@ -104,12 +104,7 @@ public class MonitorNotificationPipeService : INotificationPipeService
 		{
 			var ps = new PipeSecurity();
 
-			// Add an entry for everyone to be able to read and write
-			ps.AddAccessRule(new PipeAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-				PipeAccessRights.ReadWrite,
-				System.Security.AccessControl.AccessControlType.Allow));
-
-			// Add another entry for a specific user
+			// Add an entry for the account the server runs under alone
 			ps.AddAccessRule(new PipeAccessRule(GlobalCons.MonitorNotification.TESTUSER,
 				PipeAccessRights.ReadWrite,
 				System.Security.AccessControl.AccessControlType.Allow));

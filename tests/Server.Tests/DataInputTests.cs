@@ -198,6 +198,11 @@ public class DataInputTests(ServerFixture server)
         Assert.Equal("A1", observation.Identifications["partCode"].Value);
         Assert.Equal("Fail", observation.Classifications["AcquisitionStatus"].Value);
         Assert.Equal("http://camera/1.png", observation.Images["Image"].Uri);
+
+        // A trigger that fails validation is not lost silently: the failure is logged.
+        await SendToPipe(TriggerMessage("", Guid.NewGuid()));
+        Func<Task<string>> log = () => File.ReadAllTextAsync(Directory.GetFiles(Path.Combine(server.Folder, "logs"))[0]);
+        Assert.Contains("Failed to process trigger of", await Poll(log, text => text.Contains("Failed to process trigger of")));
     }
 
     private static EdgeMessage Recipe(string id, string name, params FeatureType[] features) => new()
@@ -246,12 +251,16 @@ public class DataInputTests(ServerFixture server)
         {
             SourceId = device,
             Timestamp = Timestamp.FromDateTime(DateTime.UtcNow),
-            Heartbeat = new Heartbeat { Status = new DeviceStatus { ResourceUtilization = new DeviceResourceUtilization { Cpu = new CpuInfo { PercentUsed = 37.5 } } } },
+            Heartbeat = new Heartbeat { Status = new DeviceStatus { ResourceUtilization = new DeviceResourceUtilization { Cpu = new CpuInfo { PercentUsed = 37.5 },
+                // 1024 of 2048 MB and 1 of 4 GB: 2048 of 6144 MB in all.
+                Disks = { new DiskInfo { IsValidMb = true, UsedMb = 1024, TotalMb = 2048 }, new DiskInfo { UsedGb = 1, TotalGb = 4 } } } } },
         });
 
-        var source = await Source(device, s => s["metrics"]?.AsArray().Count == 1);
-        Assert.Equal("edge/cpuLoad", (string?)Assert.Single(source["metrics"]!.AsArray())!["id"]);
-        Assert.Equal(37.5, Assert.Single(await Observations(device)).Measurements["edge/cpuLoad"].Value);
+        var source = await Source(device, s => s["metrics"]?.AsArray().Count == 2);
+        Assert.Contains("edge/cpuLoad", source["metrics"]!.AsArray().Select(m => (string?)m!["id"]));
+        var measurements = Assert.Single(await Observations(device)).Measurements;
+        Assert.Equal(37.5, measurements["edge/cpuLoad"].Value);
+        Assert.Equal(100.0 / 3, measurements.Single(m => m.Key != "edge/cpuLoad").Value.Value!.Value, 6);
     }
 
     // A device on 127.0.0.1 at a free port, served by Kestrel.

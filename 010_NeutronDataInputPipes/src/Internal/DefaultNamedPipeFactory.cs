@@ -40,14 +40,8 @@ namespace Neutron.DataInput.Pipes.Internal
 
             if (OperatingSystem.IsWindows())
             {
-                // Windows specific ACL
-                var securityRule = new PipeAccessRule(
-                    new SecurityIdentifier(WellKnownSidType.WorldSid, null),
-                    PipeAccessRights.ReadWrite,
-                    AccessControlType.Allow
-                );
+                // Windows specific ACL: the account the server runs under alone
                 var pipeSecurity = new PipeSecurity();
-                pipeSecurity.AddAccessRule(securityRule);
                 pipeSecurity.AddAccessRule(new PipeAccessRule(WindowsIdentity.GetCurrent().User, PipeAccessRights.ReadWrite, AccessControlType.Allow));
 
                 return NamedPipeServerStreamAcl.Create(
