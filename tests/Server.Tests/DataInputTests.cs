@@ -201,8 +201,7 @@ public class DataInputTests(ServerFixture server)
 
         // A trigger that fails validation is not lost silently: the failure is logged.
         await SendToPipe(TriggerMessage("", Guid.NewGuid()));
-        Func<Task<string>> log = () => File.ReadAllTextAsync(Directory.GetFiles(Path.Combine(server.Folder, "logs"))[0]);
-        Assert.Contains("Failed to process trigger of", await Poll(log, text => text.Contains("Failed to process trigger of")));
+        Assert.Contains("Failed to process trigger of", await Poll(server.Log, text => text.Contains("Failed to process trigger of")));
     }
 
     private static EdgeMessage Recipe(string id, string name, params FeatureType[] features) => new()

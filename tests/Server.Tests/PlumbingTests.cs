@@ -86,7 +86,7 @@ public class SettingsTests(ServerFixture server)
 
         Assert.True(GC.CollectionCount(GC.MaxGeneration) >= collections + 2);
         Assert.Contains("process-memory", listener.Counters);
-        var log = await File.ReadAllTextAsync(Directory.GetFiles(Path.Combine(server.Folder, "logs"))[0]);
+        var log = await server.Log();
         Assert.Contains("Process memory:", log);
     }
 
