@@ -121,22 +121,22 @@ public static class ServiceRegistration<T>
             }
             else
             {
-                string location_;
+                string databasePath;
 
                 // Environment variables in a configured path are expanded, such as
                 // "%DATA%\neutron.db", before the parent directory is created.
                 if (!string.IsNullOrWhiteSpace(location))
                 {
-                    location_ = Environment.ExpandEnvironmentVariables(storageOptions!.Value.Location!);
+                    databasePath = Environment.ExpandEnvironmentVariables(storageOptions!.Value.Location!);
                 }
                 else
                 {
                     string assemblyDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? "";
 
-                    location_ = Path.Combine(assemblyDir, SettingsReferences.DefaultDatabaseFileName);
+                    databasePath = Path.Combine(assemblyDir, SettingsReferences.DefaultDatabaseFileName);
                 }
 
-                string? pathDir = Path.GetDirectoryName(location_);
+                string? pathDir = Path.GetDirectoryName(databasePath);
 
                 // Creating the parent directory first lets a configured path point into a folder
                 // that does not exist yet.
@@ -145,7 +145,7 @@ public static class ServiceRegistration<T>
                     Directory.CreateDirectory(pathDir);
                 }
 
-                database = new LiteDatabase(location_);
+                database = new LiteDatabase(databasePath);
             }
 
             Collation collation = new Collation("ja-JP");
