@@ -1,8 +1,3 @@
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.DependencyInjection;
-
-#pragma warning disable S3903 // Types should be defined in named namespaces
-
 namespace Neutron.Satellite.Server
 {
     /// <summary>
