@@ -94,13 +94,7 @@ public static class OpenApi
         public SwaggerEndPoint(string url, string name)
         {
             _url = url ?? throw new ArgumentNullException(nameof(url));
-            var local = name;
-            if (local == null)
-            {
-                throw new ArgumentNullException(nameof(name));
-            }
-
-            _name = local!;
+            _name = name ?? throw new ArgumentNullException(nameof(name));
         }
 
         public string Url
