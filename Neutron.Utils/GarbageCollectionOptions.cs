@@ -27,15 +27,15 @@ public class GarbageCollectionOptions
         var collection = ConfigurationManager.GetSection("garbageCollection") as System.Collections.Specialized.NameValueCollection;
         // TryParse sets isEnabled to false on failure, so only a successful parse may supply the
         // value.
-        bool gcEnabled = bool.TryParse(collection?["ManualGcEnabled"], out var isEnabled);
-        bool gcMins = double.TryParse(collection?["GcPeriodInMins"], out var minutes);
+        bool enabledParsed = bool.TryParse(collection?["ManualGcEnabled"], out var isEnabled);
+        bool periodParsed = double.TryParse(collection?["GcPeriodInMins"], out var minutes);
 
         // An unparsable or absent period keeps the same 5-minute default as the property
         // initialiser.
         return new GarbageCollectionOptions
         {
-            ManualGcEnabled = gcEnabled ? isEnabled : false,
-            GcPeriodInMins = gcMins ? minutes : 5
+            ManualGcEnabled = enabledParsed ? isEnabled : false,
+            GcPeriodInMins = periodParsed ? minutes : 5
         };
     }
 }
