@@ -115,23 +115,23 @@ public abstract class HardwareInfo
         string GetLocalIpAddressInternal()
         {
             // Interfaces that are up and not loopback; those with a gateway are preferred below.
-            var firstOperationalAndConnectedToGateway = NetworkInterface.GetAllNetworkInterfaces()
+            var operationalInterfaces = NetworkInterface.GetAllNetworkInterfaces()
             .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
             .ToArray();
 
-            var ipv4Addresses = firstOperationalAndConnectedToGateway
+            var ipv4Address = operationalInterfaces
             .Where(nic => nic.GetIPProperties().GatewayAddresses.Count > 0)
             .SelectMany(nic => nic.GetIPProperties().UnicastAddresses)
             .Where(ipInfo => ipInfo.Address.AddressFamily == AddressFamily.InterNetwork)
             .Select(ipInfo => ipInfo.Address.ToString())
             .FirstOrDefault();
 
-            if (!string.IsNullOrWhiteSpace(ipv4Addresses))
+            if (!string.IsNullOrWhiteSpace(ipv4Address))
             {
-                return ipv4Addresses;
+                return ipv4Address;
             }
 
-            var ipAddr = firstOperationalAndConnectedToGateway
+            var ipAddr = operationalInterfaces
             .SelectMany(nic => nic.GetIPProperties().UnicastAddresses)
             .Where(ipInfo => ipInfo.Address.AddressFamily == AddressFamily.InterNetwork)
             .Select(ipInfo => ipInfo.Address.ToString())
