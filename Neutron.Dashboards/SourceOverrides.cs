@@ -3,7 +3,7 @@ using System.Text.Json.Serialization;
 namespace Neutron.Dashboards;
 
 /// <summary>
-///     This object contains a mapping of source to other - d A source (or id) provided will be remapped to another
+///     This object contains a mapping of sources to other sources: a source (or id) provided will be remapped to another
 ///     source.
 /// </summary>
 public class SourceOverrides
