@@ -30,7 +30,7 @@ public static class OperatorHmiUtils
     public static MonitorContentInfoDto ToDto(this Models.MonitorContentInfo monitorInfo) =>
         new ()
         {
-            Window = ((Models.MonitorContent)monitorInfo).Window.ToDto(),
+            Window = monitorInfo.Window.ToDto(),
             IsConnected = monitorInfo.IsConnected,
         };
 }
