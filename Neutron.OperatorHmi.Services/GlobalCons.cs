@@ -15,6 +15,6 @@ public static class GlobalCons
 		/// <summary>
 		/// The account given access to the pipe (Windows only): the one the server runs under.
 		/// </summary>
-		public static readonly string TESTUSER = Environment.UserName;
+		public static readonly string PIPEUSER = Environment.UserName;
 	}
 }

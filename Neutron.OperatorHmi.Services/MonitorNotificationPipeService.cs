@@ -105,7 +105,7 @@ public class MonitorNotificationPipeService : INotificationPipeService
 			var ps = new PipeSecurity();
 
 			// Add an entry for the account the server runs under alone
-			ps.AddAccessRule(new PipeAccessRule(GlobalCons.MonitorNotification.TESTUSER,
+			ps.AddAccessRule(new PipeAccessRule(GlobalCons.MonitorNotification.PIPEUSER,
 				PipeAccessRights.ReadWrite,
 				System.Security.AccessControl.AccessControlType.Allow));
 
