@@ -48,17 +48,17 @@ public class WindowsScreenInfoService : BackgroundService, IScreenInfoService
         // works; session 0 falls through to the system query.
         if (process.SessionId != 0)
         {
-            return GetAllScreensFromServiceProcessSkiaSharp();
+            return GetAllScreensFromDisplayMonitors();
         }
 
-        return GetAllScreensFromApiProcessWindowsForms();
+        return GetAllScreensFromWmi();
     }
 
-    private ScreenInfo[] GetAllScreensFromApiProcessWindowsForms()
+    private ScreenInfo[] GetAllScreensFromWmi()
     {
         if (!OperatingSystem.IsWindows()) throw new PlatformNotSupportedException();
 
-        var allScrens = new List<ScreenInfo>();
+        var allScreens = new List<ScreenInfo>();
 
         try
         {
@@ -73,10 +73,10 @@ public class WindowsScreenInfoService : BackgroundService, IScreenInfoService
                     IsPrimary = false,
                 };
 
-                allScrens.Add(screenInfo);
+                allScreens.Add(screenInfo);
             }
 
-            return allScrens.ToArray();
+            return allScreens.ToArray();
         }
         catch (Exception exc)
         {
@@ -87,14 +87,14 @@ public class WindowsScreenInfoService : BackgroundService, IScreenInfoService
         return Array.Empty<ScreenInfo>();
     }
 
-    private ScreenInfo[] GetAllScreensFromServiceProcessSkiaSharp()
+    private ScreenInfo[] GetAllScreensFromDisplayMonitors()
     {
-        var eu = new ScreenCollector();
+        var collector = new ScreenCollector();
         // The delegate only needs to stay alive for this synchronous call; the callback fills
-        // eu.screens before it returns.
+        // collector.screens before it returns.
         EnumDisplayMonitors(nint.Zero, nint.Zero,
-            new MonitorEnumProc(eu.OnMonitorEnum), nint.Zero);
-        return eu.screens.ToArray();
+            new MonitorEnumProc(collector.OnMonitorEnum), nint.Zero);
+        return collector.screens.ToArray();
     }
 
     /// <summary>
