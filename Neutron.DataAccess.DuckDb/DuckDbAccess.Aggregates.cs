@@ -57,7 +57,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                 cmd.Parameters.Add(new DuckDBParameter(timeEnd));
                 await cmd.PrepareAsync();
 
-                // ----- (2) Execute and stream --------------------------------------------
                 await using (var reader = await cmd.ExecuteReaderAsync())
                 {
                     var rows = new List<DataPoint<MeasurementAggregateValue>>();
@@ -71,18 +70,18 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                         // rather than local time.
                         ts = DateTime.SpecifyKind(ts, DateTimeKind.Utc);
 
-                        var value1 = reader.GetFieldOrDefault<double?>(3);
-                        var value2 = reader.GetFieldOrDefault<double?>(4);
+                        var min = reader.GetFieldOrDefault<double?>(3);
+                        var max = reader.GetFieldOrDefault<double?>(4);
                         // GetInt64 has no null fallback, so a null in this column throws instead
                         // of yielding a default.
                         var count  = reader.GetInt64(1);
-                        var value4 = reader.GetFieldOrDefault<double?>(5);
-                        var value5 = reader.GetFieldOrDefault<double?>(2);
-                        var value6 = reader.GetFieldOrDefault<double?>(6);
-                        var value7 = reader.GetFieldOrDefault<DateTime?>(7);
-                        var value8 = reader.GetFieldOrDefault<double?>(8);
-                        var value9 = reader.GetFieldOrDefault<double?>(9);
-                        var value10 = reader.GetFieldOrDefault<double?>(10);
+                        var sum = reader.GetFieldOrDefault<double?>(5);
+                        var mean = reader.GetFieldOrDefault<double?>(2);
+                        var lastValue = reader.GetFieldOrDefault<double?>(6);
+                        var lastTimestamp = reader.GetFieldOrDefault<DateTime?>(7);
+                        var gapDuration = reader.GetFieldOrDefault<double?>(8);
+                        var worstGap = reader.GetFieldOrDefault<double?>(9);
+                        var sumGapDurations = reader.GetFieldOrDefault<double?>(10);
 
                         // The constructor arguments are positional and not in column order. The
                         // median, standard deviation and quartiles are left null because this query
@@ -90,8 +89,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                         rows.Add(new DataPoint<MeasurementAggregateValue>(
                             ts,
                             new MeasurementAggregateValue(
-                                null, value1, value2, null, count, value5, value4, null, null,
-                                value6, value7, value8, value9, value10)));
+                                null, min, max, null, count, mean, sum, null, null,
+                                lastValue, lastTimestamp, gapDuration, worstGap, sumGapDurations)));
                     }
                     return new MeasurementAggregateTimeSeries
                     {
@@ -157,7 +156,6 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
                     cmd.Parameters.Add(new DuckDBParameter(timeEnd));
                     await cmd.PrepareAsync();
 
-                    // ----- (2) Execute and stream --------------------------------------------
                     await using (var reader = await cmd.ExecuteReaderAsync())
                     {
                       var rows = new List<DataPoint<ClassificationAggregateValue>>();
