@@ -44,9 +44,9 @@ public partial class DuckDbAccess :
                 cmd.CommandText = "SET VARIABLE drop_after_days = ?";
                 await cmd.ExecuteNonQueryAsync(stoppingToken);
 
-                // The table name is built from RawRecord.Prefix inside double quotes because
+                // The table name is built from RawRecord.TableName inside double quotes because
                 // identifiers cannot be bound as parameters.
-                cmd.CommandText = "DELETE FROM \"" + RawRecord.Prefix +
+                cmd.CommandText = "DELETE FROM \"" + RawRecord.TableName +
                     $"\" WHERE ingested_at < now() - (getvariable('drop_after_days') || ' DAYS')::INTERVAL";
                 await cmd.ExecuteNonQueryAsync(stoppingToken);
 

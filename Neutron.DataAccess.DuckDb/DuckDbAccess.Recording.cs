@@ -81,7 +81,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     {
         await using var transaction = await conn.BeginTransactionAsync();
         await using var command = conn.CreateCommand();
-        command.CommandText = "INSERT INTO " + RawRecord.Prefix + " (kind, id, source_id, timestamp, data) VALUES ($1, $2, $3, $4, $5);";
+        command.CommandText = "INSERT INTO " + RawRecord.TableName + " (kind, id, source_id, timestamp, data) VALUES ($1, $2, $3, $4, $5);";
         for (var index = 0; index < count && queue.TryDequeue(out var record); index++)
         {
             var (id, sourceId, timestamp) = key(record);

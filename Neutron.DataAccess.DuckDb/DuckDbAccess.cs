@@ -186,7 +186,7 @@ namespace Neutron.DataAccess.DuckDb
 					// Observations and events are kept whole, as JSON, in one raw table; the series
 					// and aggregates that the queries read are views over it.
 					command.CommandText = @"
-					CREATE TABLE IF NOT EXISTS " + RawRecord.Prefix + @" (
+					CREATE TABLE IF NOT EXISTS " + RawRecord.TableName + @" (
 						kind VARCHAR,
 						id UUID,
 						source_id VARCHAR,
@@ -195,7 +195,7 @@ namespace Neutron.DataAccess.DuckDb
 						ingested_at TIMESTAMPTZ DEFAULT current_timestamp
 					);
 					CREATE OR REPLACE VIEW observations AS
-						SELECT id, source_id, timestamp, data FROM " + RawRecord.Prefix + @" WHERE kind = 'observation';
+						SELECT id, source_id, timestamp, data FROM " + RawRecord.TableName + @" WHERE kind = 'observation';
 					CREATE OR REPLACE VIEW measurement_values AS
 						SELECT o.source_id AS SourceId, v.key AS MetricId, o.timestamp AS Timestamp, v.value AS Value
 						FROM observations o, json_each(o.data, '$.measurements') v WHERE v.key IS NOT NULL;
@@ -210,7 +210,7 @@ namespace Neutron.DataAccess.DuckDb
 						FROM observations o, json_each(o.data, '$.images') v WHERE v.key IS NOT NULL;
 					CREATE OR REPLACE VIEW event_values AS
 						SELECT source_id AS SourceId, data->>'type' AS MetricId, timestamp AS Timestamp, data->'content' AS Value
-						FROM " + RawRecord.Prefix + @" WHERE kind = 'event';
+						FROM " + RawRecord.TableName + @" WHERE kind = 'event';
 					CREATE OR REPLACE VIEW measurements AS
 						SELECT SourceId AS source_id, MetricId AS metric_id, Timestamp AS timestamp,
 							TRY_CAST(Value->>'value' AS DOUBLE) AS value
@@ -403,7 +403,7 @@ namespace Neutron.DataAccess.DuckDb
 					command.CommandText = "DELETE FROM events_sum_1m;";
 					await command.ExecuteNonQueryAsync();
 
-					command.CommandText = "DELETE FROM " + RawRecord.Prefix + ";";
+					command.CommandText = "DELETE FROM " + RawRecord.TableName + ";";
 					await command.ExecuteNonQueryAsync();
 				}
 			}

@@ -5,5 +5,5 @@ namespace Neutron.DataAccess.DuckDb;
 /// </summary>
 internal static class RawRecord
 {
-    public const string Prefix = "raw_records";
+    public const string TableName = "raw_records";
 }
