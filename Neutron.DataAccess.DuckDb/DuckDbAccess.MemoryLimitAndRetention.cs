@@ -33,7 +33,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
             cmd.Parameters.Add(new DuckDBParameter(DbType.Int64, limitMiB ?? 0L));
             // The second positional parameter is always 0.
             cmd.Parameters.Add(new DuckDBParameter(0));
-            int rows = await cmd.ExecuteNonQueryAsync();
+            await cmd.ExecuteNonQueryAsync();
         }
         finally
         {

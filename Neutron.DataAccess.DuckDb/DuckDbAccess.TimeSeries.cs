@@ -25,17 +25,15 @@ public partial class DuckDbAccess :  BackgroundService, IDataAccessLayer
     {
         // A FetchLimit of zero means no cap. It becomes a null limit parameter, so zero never
         // reaches the query as a limit of zero rows.
-        int? nq;
+        int? limit;
         if (qry.FetchLimit != 0)
         {
-            int? qFetchLimit = qry.FetchLimit;
-            nq = qFetchLimit;
+            limit = qry.FetchLimit;
         }
         else
         {
-            nq = null;
+            limit = null;
         }
-        int? lim = nq;
 
         string sql;
         // The text chosen here is used only in the last MetricId branch, where it is bound as a
@@ -65,15 +63,13 @@ public partial class DuckDbAccess :  BackgroundService, IDataAccessLayer
             {
                 cmd = conn.CreateCommand();
 
-                string? t = qry.MetricId;
-
                 // The first two branches bind no metric parameters. Every branch then appends the
                 // same four trailing parameters.
-                if (t == Resources.Strings.Get(14986))
+                if (qry.MetricId == Resources.Strings.Get(14986))
                 {
                     cmd.CommandText = Resources.Strings.Get(15074);
                 }
-                else if (t == Resources.Strings.Get(15030))
+                else if (qry.MetricId == Resources.Strings.Get(15030))
                 {
                     cmd.CommandText = Resources.Strings.Get(15624);
                 }
@@ -91,7 +87,7 @@ public partial class DuckDbAccess :  BackgroundService, IDataAccessLayer
                 cmd.Parameters.Add(new DuckDBParameter(timeEnd));
                 // The type is given explicitly because the value may be null, when there is no
                 // cap.
-                cmd.Parameters.Add(new DuckDBParameter(DbType.Int32, lim));
+                cmd.Parameters.Add(new DuckDBParameter(DbType.Int32, limit));
 
                 await cmd.PrepareAsync();
 
@@ -103,18 +99,16 @@ public partial class DuckDbAccess :  BackgroundService, IDataAccessLayer
                     switch (qry.MetricType)
                     {
                         case MetricType.Measurement:
-                            MeasurementTimeSeries ts2 = new MeasurementTimeSeries();
-                            ts2.MetricId = qry.MetricId;
-                            ts2.SourceId = qry.SourceId;
-                            ts2.Resolution = qry.Resolution;
+                            MeasurementTimeSeries measurementTs = new MeasurementTimeSeries();
+                            measurementTs.MetricId = qry.MetricId;
+                            measurementTs.SourceId = qry.SourceId;
+                            measurementTs.Resolution = qry.Resolution;
 
                             // The all-null value is passed so the generic reader can infer the
                             // value type.
-                            IEnumerable<DataPoint<MeasurementValue>> tss =
-                                await DuckDbAccess.ReadDataPoints(dr, new MeasurementValue(null, null, null, null));
-                            ts2.Data = tss;
+                            measurementTs.Data = await DuckDbAccess.ReadDataPoints(dr, new MeasurementValue(null, null, null, null));
 
-                            ts = ts2;
+                            ts = measurementTs;
                             break;
                         case MetricType.Classification:
                             ClassificationTimeSeries classificationTimeseries = new ClassificationTimeSeries();

@@ -45,7 +45,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
 
         cmd.CommandText = "";
         // The parameters have no names, so they bind by position and must stay in this order.
-        cmd.Parameters.Add(new DuckDBParameter((object)0));
+        cmd.Parameters.Add(new DuckDBParameter(0));
         cmd.Parameters.Add(new DuckDBParameter($"{rawRetentionDays}"));
         cmd.Parameters.Add(new DuckDBParameter($"{aggregateRetentionDays}"));
         cmd.Parameters.Add(new DuckDBParameter(_defaultDatabaseSizeLimitMiB));
