@@ -62,7 +62,7 @@ namespace Neutron.DataAccess.DuckDb
                         else if (tickCount % maintenanceEvery == 0)
                         {
                             logger.LogTrace("DuckDb Access: MAINT Tick");
-                            await FlushQueuesAsync(conn, stoppingToken);
+                            await RunMaintenanceAsync(conn, stoppingToken);
                             logger.LogTrace("DuckDB Worker: Maintenance complete");
                         }
                     }
@@ -96,7 +96,7 @@ namespace Neutron.DataAccess.DuckDb
         /// The maintenance pass: drops the raw records older than the retention period, then
         /// checkpoints.
         /// </summary>
-        private async Task FlushQueuesAsync(PooledDuckDbConnection conn, CancellationToken stoppingToken)
+        private async Task RunMaintenanceAsync(PooledDuckDbConnection conn, CancellationToken stoppingToken)
         {
             await ApplyRetentionPolicy(conn, stoppingToken);
             await CheckpointAsync(conn, stoppingToken);

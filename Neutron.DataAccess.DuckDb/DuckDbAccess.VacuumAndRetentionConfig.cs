@@ -10,7 +10,7 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
     /// <summary>
     /// Runs CHECKPOINT then VACUUM in one transaction and commits only if both succeed.
     /// </summary>
-    private async Task MaintenanceLoop(PooledDuckDbConnection conn, CancellationToken stoppingToken)
+    private async Task CheckpointAndVacuumAsync(PooledDuckDbConnection conn, CancellationToken stoppingToken)
     {
         await using var transaction = await conn.BeginTransactionAsync();
         await using var cmd = conn.CreateCommand();
