@@ -87,21 +87,21 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
         return Task.CompletedTask;
     }
 
-    private void ProcessDeviceSystemTelemetry(EdgeMessage v)
+    private void ProcessDeviceSystemTelemetry(EdgeMessage message)
     {
         // A heartbeat without resource utilization still updates the registry above but sends no
         // telemetry observation.
-        if (v.Heartbeat.Status.ResourceUtilization is null)
+        if (message.Heartbeat.Status.ResourceUtilization is null)
             return;
 
-        var resourceUtilization = v.Heartbeat.Status.ResourceUtilization;
+        var resourceUtilization = message.Heartbeat.Status.ResourceUtilization;
         // Only the sections present in the heartbeat add a measurement, so the observation can
         // carry any subset of the four keys, and it is still sent if none are present.
-        var obs = new Dictionary<string, MeasurementValue>();
+        var measurements = new Dictionary<string, MeasurementValue>();
 
         if (resourceUtilization.Cpu is not null)
         {
-            obs.Add(Constants.LocalSystemKeys.CpuUsed, new MeasurementValue(resourceUtilization.Cpu.PercentUsed));
+            measurements.Add(Constants.LocalSystemKeys.CpuUsed, new MeasurementValue(resourceUtilization.Cpu.PercentUsed));
         }
 
         if (resourceUtilization.Memory is not null)
@@ -109,7 +109,7 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
             // Casting to double keeps the fraction; for example, 2048 used of 8192 total gives
             // 25.0.
             var memoryUsedPercent = ((double)resourceUtilization.Memory.UsedMb / (double)resourceUtilization.Memory.TotalMb) * 100;
-            obs.Add(Constants.LocalSystemKeys.MemoryUsed, new MeasurementValue(memoryUsedPercent));
+            measurements.Add(Constants.LocalSystemKeys.MemoryUsed, new MeasurementValue(memoryUsedPercent));
         }
 
         if (resourceUtilization.Disks is not null && resourceUtilization.Disks.Count > 0)
@@ -122,14 +122,14 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
             // for example, 30 of 100 plus 10 of 100 gives 20.0.
             var diskUsedPercent = ((double)totalUsed / (double)totalCapacity) * 100;
 
-            obs.Add(Constants.LocalSystemKeys.DiskUsed, new MeasurementValue(diskUsedPercent));
+            measurements.Add(Constants.LocalSystemKeys.DiskUsed, new MeasurementValue(diskUsedPercent));
         }
 
         if (resourceUtilization.Temperature is not null)
         {
             // The device's critical temperature travels with the reading as its high critical
             // limit.
-            obs.Add(Constants.LocalSystemKeys.Temperature, new MeasurementValue(
+            measurements.Add(Constants.LocalSystemKeys.Temperature, new MeasurementValue(
                 Value: resourceUtilization.Temperature.TemperatureC,
                 Limits: new MeasurementLimits(null, null, null,
                     CriticalHigh: resourceUtilization.Temperature.TemperatureCriticalC)));
@@ -137,14 +137,14 @@ public class DataInputV2Service : BackgroundService, IDataInputV2Service
 
         // The device's message timestamp is used rather than the receive time, and each heartbeat
         // gets a fresh id.
-        var obj = new Observation(
+        var observation = new Observation(
             Id: Guid.NewGuid(),
-            Timestamp: v.Timestamp.ToDateTime(),
-            SourceInfo: new SourceInfo(Id: v.SourceId),
+            Timestamp: message.Timestamp.ToDateTime(),
+            SourceInfo: new SourceInfo(Id: message.SourceId),
             ParentId: null,
             JobId: null,
             Errors: null,
-            Measurements: obs);
-        dataInputV1Service.Process(new[] { obj }, isInternal: true).GetAwaiter().GetResult();
+            Measurements: measurements);
+        dataInputV1Service.Process(new[] { observation }, isInternal: true).GetAwaiter().GetResult();
     }
 }
