@@ -26,7 +26,7 @@ namespace Cognex.Edge.Messages {
     [pbr::OriginalName("Vision")] Vision = 3,
     [pbr::OriginalName("HealthStatus")] HealthStatus = 4,
     /// <summary>
-    /// The gap after 2 is allowed in protobuf; new features can take any unused number, but this
+    /// The gap after 4 is allowed in protobuf; new features can take any unused number, but this
     /// one must stay 40.
     /// </summary>
     [pbr::OriginalName("ResourceUtilization")] ResourceUtilization = 40,
