@@ -59,7 +59,6 @@ public static class ObservationUtils
         // through.
         var value = errorCode != null ? null : classification.Value;
         var meta = classification.Meta?.ToModel();
-        errorCode = classification.ErrorCode ?? classification.Error;
 
         return new ClassificationValue(value, meta, errorCode);
     }
@@ -74,7 +73,6 @@ public static class ObservationUtils
         var errorCode = identification.ErrorCode ?? identification.Error;
         var value = errorCode != null ? null : identification.Value;
         var meta = identification.Meta?.ToModel();
-        errorCode = identification.ErrorCode ?? identification.Error;
 
         return new IdentificationValue(value, meta, errorCode);
     }
@@ -94,9 +92,8 @@ public static class ObservationUtils
         // Limits take precedence; Tolerance is read only when Limits is absent, and its reject
         // bounds fill the critical slots.
         var limits = measurement.Limits?.ToModel() ?? measurement.Tolerance?.ToModel();
-        var error = errorCode ?? measurement.Error;
 
-        return new MeasurementValue(value, meta, limits, error);
+        return new MeasurementValue(value, meta, limits, errorCode);
     }
 
     public static MeasurementLimits ToModel(this MeasurementInputLimitsDto limits)
@@ -142,7 +139,6 @@ public static class ObservationUtils
         // As with other values, the Uri is dropped whenever an error code is present.
         var value = errorCode != null ? null : image.Uri;
         var meta = image.Meta?.ToModel();
-        errorCode = image.ErrorCode ?? image.Error;
 
         return new ImageValue(value, meta, errorCode);
     }

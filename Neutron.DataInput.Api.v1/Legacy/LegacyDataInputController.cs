@@ -28,22 +28,14 @@ public class LegacyDataInputController : Controller
     public async Task<ActionResult<ObservationInputDto>> AddObservations(
         [FromBody] ObservationInputDto observation)
     {
-        Observation? obs = null;
-        try
-        {
-            obs = Observation(observation);
+        var obs = ToObservationModel(observation);
 
-            await _service.Process([obs]);
+        await _service.Process([obs]);
 
-            // The location is built from the route named after
-            // DataInputController.AddObservations, so renaming that action changes this
-            // response.
-            return CreatedAtRoute(nameof(DataInputController.AddObservations), new { obs.Id }, new { });
-        }
-        finally
-        {   
-            obs = null;     
-        }
+        // The location is built from the route named after
+        // DataInputController.AddObservations, so renaming that action changes this
+        // response.
+        return CreatedAtRoute(nameof(DataInputController.AddObservations), new { obs.Id }, new { });
     }
 
     [HttpPost("batch/results")]
@@ -54,7 +46,7 @@ public class LegacyDataInputController : Controller
         // id to point to. An empty array falls through to the BadRequest below.
         if (observations.Length > 1)
         {
-            await _service.Process(observations.Select(Observation).ToArray());
+            await _service.Process(observations.Select(ToObservationModel).ToArray());
             return StatusCode(201);
         }
 
@@ -63,7 +55,7 @@ public class LegacyDataInputController : Controller
 
         // A batch of exactly one is answered like the single endpoint, with a route to that
         // observation's Id.
-        var newObs = Observation(observations[0]);
+        var newObs = ToObservationModel(observations[0]);
 
         await _service.Process([newObs]);
 
@@ -73,8 +65,8 @@ public class LegacyDataInputController : Controller
     /// <summary>
     /// Every conversion is stamped with this instance's info.
     /// </summary>
-    private Observation Observation(ObservationInputDto c)
+    private Observation ToObservationModel(ObservationInputDto observationInput)
     {
-        return c.ToModel(_neutronInfo);
+        return observationInput.ToModel(_neutronInfo);
     }
 }
