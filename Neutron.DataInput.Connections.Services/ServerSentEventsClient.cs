@@ -84,7 +84,6 @@ public class ServerSentEventsClient : IConnectionClient
                 _logger?.LogInformation("Connecting to SSE server: {uri}", _uri);
 
                 await using var responseStream = await httpClient.GetStreamAsync(_uri, _cancellationTokenSource.Token);
-                using var reader = new StreamReader(responseStream);
 
                 _logger?.LogInformation("Connected to SSE server: {uri}", _uri);
 

@@ -74,8 +74,8 @@ public class WebSocketClient(
     {
         while (webSocket.State == WebSocketState.Open)
         {
-            byte[]? buffer = new byte[8192];
-            List<byte>? data = new();
+            byte[] buffer = new byte[8192];
+            List<byte> data = new();
             WebSocketReceiveResult result;
 
             do
@@ -119,9 +119,6 @@ public class WebSocketClient(
                 {
                     logger.LogError(e, "Callback exception");
                 }
-
-                buffer = null;
-                data = null;
             }
         }
 
