@@ -125,12 +125,12 @@ public class ConnectionManager(
     /// <param name="sender">
     /// The <see cref="IConnectionClient"/> that sent the message.
     /// </param>
-    /// <param name="c">
+    /// <param name="args">
     /// Event Arguments containing the input message.
     /// </param>
     private void HandleConnectionClientMessageReceived(
         object? sender,
-        MessageReceivedEventArgs c
+        MessageReceivedEventArgs args
     ) {
         // Sender may not be an IConnectionClient, in which case the log prefix becomes just ":".
         var client = sender as IConnectionClient;
@@ -140,7 +140,7 @@ public class ConnectionManager(
         // loop that raised the event.
         try
         {
-            var edgeMessage = EdgeMessage.Parser.ParseFrom(c.Message);
+            var edgeMessage = EdgeMessage.Parser.ParseFrom(args.Message);
             if (edgeMessage.MessageContentCase == EdgeMessage.MessageContentOneofCase.Trigger)
             {
                 _logger.LogTrace(
@@ -192,17 +192,17 @@ public class ConnectionManager(
     /// <param name="sender">
     /// The <see cref="IConnectionClient"/> that disconnected.
     /// </param>
-    /// <param name="c">
+    /// <param name="args">
     /// Event Arguments containing the Uri of the disconnected client.
     /// </param>
     private void HandleConnectionClientDisconnected(
         object? sender,
-        ClientDisconnectedEventArgs c
+        ClientDisconnectedEventArgs args
     ) {
         // Keyed by the URI carried in the event args, not the sender; if it does not match the
         // stored key, nothing is removed.
-        _connectionClients.TryRemove(c.Uri, out var originalClient);
-        _logger.LogInformation("Removed client on uri: {Uri}", c.Uri);
+        _connectionClients.TryRemove(args.Uri, out _);
+        _logger.LogInformation("Removed client on uri: {Uri}", args.Uri);
     }
 
     protected override Task ExecuteAsync(CancellationToken stoppingToken)
