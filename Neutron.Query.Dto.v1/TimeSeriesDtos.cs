@@ -1,11 +1,11 @@
 namespace Neutron.Query.Dto.v1;
 
 /// <summary>
-/// Represents a time series of event <see cref="TimeSeriesDtoBase{TValue}.Values"/> indexed
+/// Represents a time series of event <see cref="TimeSeriesDtoBase{T}.Data"/> indexed
 /// by time.
 /// </summary>
 /// <remarks>
-/// The time of the event is specified by the value's <see cref="EventValueDto.Timestamp"/>.
+/// The time of the event is specified by the value's <see cref="DataPoint{T}.Timestamp"/>.
 /// </remarks>
 public class EventTimeSeriesDto : TimeSeriesDtoBase<EventValueDto> { }
 
@@ -14,7 +14,7 @@ public class EventTimeSeriesDto : TimeSeriesDtoBase<EventValueDto> { }
 /// </summary>
 /// <remarks>
 /// The time of the measurement is specified by the value's
-/// <see cref="MeasurementValueDto.Timestamp"/>.
+/// <see cref="DataPoint{T}.Timestamp"/>.
 /// </remarks>
 public class MeasurementTimeSeriesDto : TimeSeriesDtoBase<MeasurementValueDto>
 {
@@ -25,7 +25,7 @@ public class MeasurementTimeSeriesDto : TimeSeriesDtoBase<MeasurementValueDto>
 /// </summary>
 /// <remarks>
 /// The time of classification is specified by the value's
-/// <see cref="ClassificationValueDto.Timestamp"/>.
+/// <see cref="DataPoint{T}.Timestamp"/>.
 /// </remarks>
 public class ClassificationTimeSeriesDto :
     TimeSeriesDtoBase<ClassificationValueDto>
@@ -37,7 +37,7 @@ public class ClassificationTimeSeriesDto :
 /// </summary>
 /// <remarks>
 /// The time of identification is specified by the value's
-/// <see cref="IdentificationValueDto.Timestamp"/>.
+/// <see cref="DataPoint{T}.Timestamp"/>.
 /// </remarks>
 public class IdentificationTimeSeriesDto : TimeSeriesDtoBase<IdentificationValueDto>
 {
@@ -47,7 +47,7 @@ public class IdentificationTimeSeriesDto : TimeSeriesDtoBase<IdentificationValue
 /// Represents a time series of image value indexed by time.
 /// </summary>
 /// <remarks>
-/// The time of the image is specified by the value's <see cref="ImageValueDto.Timestamp"/>.
+/// The time of the image is specified by the value's <see cref="DataPoint{T}.Timestamp"/>.
 /// </remarks>
 public class ImageTimeSeriesDto : TimeSeriesDtoBase<ImageValueDto>
 {
