@@ -70,10 +70,10 @@ public abstract class TelemetryUtils
         var loggingExporters = ParseLoggingExporters(builder.Configuration);
 
         var exportedLogFileSection = builder.Configuration.GetSection("ExporterFile");
-        var exportedLogFileConfig = ConfigurationBinder.Get<FileExporterOptions>(exportedLogFileSection) ?? new FileExporterOptions();
+        var exportedLogFileConfig = exportedLogFileSection.Get<FileExporterOptions>() ?? new FileExporterOptions();
         // Binds the same section into options so later consumers see the values read directly
         // above.
-        OptionsConfigurationServiceCollectionExtensions.Configure<FileExporterOptions>(builder.Services, exportedLogFileSection);
+        builder.Services.Configure<FileExporterOptions>(exportedLogFileSection);
 
         // Unknown or misspelled levels fall back to Information instead of failing startup;
         // parsing ignores case, so "debug" works.
@@ -89,7 +89,7 @@ public abstract class TelemetryUtils
         {
             // Keeps the minimum level set above applying to NLog output too.
             var loggingOptions = new NLogProviderOptions { RemoveLoggerFactoryFilter = false };
-            ConfigureExtensions.AddNLog(builder.Logging, loggingOptions);
+            builder.Logging.AddNLog(loggingOptions);
 
             // Replaces any NLog configuration loaded earlier with one built from the ExporterFile
             // options.
@@ -98,7 +98,7 @@ public abstract class TelemetryUtils
 
         if (loggingExporters.Contains(LoggingExporters.Console))
         {
-            ConsoleLoggerExtensions.AddConsole(builder.Logging);
+            builder.Logging.AddConsole();
         }
 
         // The remaining setup is only for the collector; returning early skips it when OTLP
@@ -109,10 +109,10 @@ public abstract class TelemetryUtils
         builder.Logging.AddOpenTelemetry(options =>
         {
             var resourceBuilder = ResourceBuilder.CreateDefault();
-            ResourceBuilderExtensions.AddService(resourceBuilder, applicationName, null, applicationVersion);
+            resourceBuilder.AddService(applicationName, null, applicationVersion);
             options.SetResourceBuilder(resourceBuilder);
 
-            OtlpLogExporterHelperExtensions.AddOtlpExporter(options, otlpOptions => otlpOptions.Endpoint = otlpUri);
+            options.AddOtlpExporter(otlpOptions => otlpOptions.Endpoint = otlpUri);
         });
     }
 
@@ -121,9 +121,9 @@ public abstract class TelemetryUtils
     /// name throws ArgumentException, stopping startup. Duplicates are kept but harmless because
     /// callers only test Contains.
     /// </summary>
-    private static TracingExporters[] ParseTracingExporters(ConfigurationManager b)
+    private static TracingExporters[] ParseTracingExporters(ConfigurationManager configuration)
     {
-        string[]? exporters = ConfigurationBinder.Get<string[]>(b.GetSection($"{nameof(OpenTelemetryConfigurationProperties)}:TracingExporters"))?
+        string[]? exporters = configuration.GetSection($"{nameof(OpenTelemetryConfigurationProperties)}:TracingExporters").Get<string[]>()?
             .Select(e => e.ToLowerInvariant())
             .ToArray();
 
@@ -139,9 +139,9 @@ public abstract class TelemetryUtils
     /// <summary>
     /// Same rules as tracing: missing section uses the defaults, unknown names throw.
     /// </summary>
-    private static LoggingExporters[] ParseLoggingExporters(ConfigurationManager b)
+    private static LoggingExporters[] ParseLoggingExporters(ConfigurationManager configuration)
     {
-        string[]? exporters = ConfigurationBinder.Get<string[]>(b.GetSection($"{nameof(OpenTelemetryConfigurationProperties)}:LoggingExporters"))?
+        string[]? exporters = configuration.GetSection($"{nameof(OpenTelemetryConfigurationProperties)}:LoggingExporters").Get<string[]>()?
             .Select(e => e.ToLowerInvariant())
             .ToArray();
 
@@ -170,50 +170,50 @@ public abstract class TelemetryUtils
 
                     b.AddSource(Core.Name).ConfigureResource(resource =>
                     {
-                        ResourceBuilderExtensions.AddService(resource, applicationName, null, applicationVersion);
+                        resource.AddService(applicationName, null, applicationVersion);
                     });
 
-                    AspNetCoreInstrumentationTracerProviderBuilderExtensions.AddAspNetCoreInstrumentation(b);
+                    b.AddAspNetCoreInstrumentation();
 
                     // The tracing exporter list also governs metrics below; there is no separate
                     // metrics setting.
                     if (tracingExporters.Contains(TracingExporters.Otlp))
                     {
-                        OtlpTraceExporterHelperExtensions.AddOtlpExporter(b, oltpOptions =>
+                        b.AddOtlpExporter(otlpOptions =>
                         {
                             // gRPC matches the default port 4317 used when no endpoint is
                             // configured.
-                            oltpOptions.Protocol = OtlpExportProtocol.Grpc;
-                            oltpOptions.Endpoint = otlpUri;
+                            otlpOptions.Protocol = OtlpExportProtocol.Grpc;
+                            otlpOptions.Endpoint = otlpUri;
                         });
                     }
 
                     if (tracingExporters.Contains(TracingExporters.Console))
                     {
-                        ConsoleExporterHelperExtensions.AddConsoleExporter(b);
+                        b.AddConsoleExporter();
                     }
                 })
             .WithMetrics(b =>
                 {
-                    AspNetCoreInstrumentationMeterProviderBuilderExtensions.AddAspNetCoreInstrumentation(b);
+                    b.AddAspNetCoreInstrumentation();
 
                     b.AddMeter(Core.Name);
 
-                    MeterProviderBuilderExtensions.SetResourceBuilder(b,
-                        ResourceBuilderExtensions.AddService(ResourceBuilder.CreateDefault(), applicationName, null, applicationVersion));
+                    b.SetResourceBuilder(
+                        ResourceBuilder.CreateDefault().AddService(applicationName, null, applicationVersion));
 
                     if (tracingExporters.Contains(TracingExporters.Otlp))
                     {
-                        OtlpMetricExporterExtensions.AddOtlpExporter(b, oltpOptions =>
+                        b.AddOtlpExporter(otlpOptions =>
                         {
-                            oltpOptions.Protocol = OtlpExportProtocol.Grpc;
-                            oltpOptions.Endpoint = otlpUri;
+                            otlpOptions.Protocol = OtlpExportProtocol.Grpc;
+                            otlpOptions.Endpoint = otlpUri;
                         });
                     }
 
                     if (tracingExporters.Contains(TracingExporters.Console))
                     {
-                        ConsoleExporterMetricsExtensions.AddConsoleExporter(b);
+                        b.AddConsoleExporter();
                     }
                 }
             );
