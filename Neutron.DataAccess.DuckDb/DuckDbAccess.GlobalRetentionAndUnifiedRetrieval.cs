@@ -36,8 +36,8 @@ public partial class DuckDbAccess : BackgroundService, IDataAccessLayer
         await reader.ReadAsync();
         // A NULL column falls back per field, so a row with only hr set still uses the configured
         // raw default.
-        var msRetention = DataReaderExtensions.GetFieldOrDefault<double?>(reader, 0) ?? rawRetentionDays;
-        var hrRetention = DataReaderExtensions.GetFieldOrDefault<double?>(reader, 1) ?? aggregateRetentionDays;
+        var msRetention = reader.GetFieldOrDefault<double?>(0) ?? rawRetentionDays;
+        var hrRetention = reader.GetFieldOrDefault<double?>(1) ?? aggregateRetentionDays;
 
         return new RetentionPeriod(msRetention, hrRetention, hrRetention);
     }
