@@ -18,7 +18,7 @@ internal class DeviceShadow
     private ShadowIdentity _shadowIdentity;
 
     // Identity of the parent device, if any
-    private ShadowIdentity? _parentIdentiy;
+    private ShadowIdentity? _parentIdentity;
 
     // Identities of child devices
     private IEnumerable<string> _children;
@@ -36,7 +36,7 @@ internal class DeviceShadow
     {
         _isWatchDogType = isWatchDogType;
         _shadowIdentity = new ShadowIdentity(model.Identity);
-        _parentIdentiy = parentIdentity is not null ? new ShadowIdentity(parentIdentity) : null;
+        _parentIdentity = parentIdentity is not null ? new ShadowIdentity(parentIdentity) : null;
 
         _model = model;
 
@@ -110,7 +110,7 @@ internal class DeviceShadow
 
         lock (_lock)
         {
-            return new(_shadowIdentity, _model, _heartbeat, values, _children, _lastModelUpdate, _lastHeartbeat, _parentIdentiy);
+            return new(_shadowIdentity, _model, _heartbeat, values, _children, _lastModelUpdate, _lastHeartbeat, _parentIdentity);
         }
     }
 }
